@@ -376,7 +376,7 @@ namespace DSpace1
     internal static string INIpath()
     {
       // returns the path of the .ini file next to the executable
-      int ptr = AppLocalPath.LastIndexOf('\\');
+      int ptr = AppLocalPath.LastIndexOf(Path.DirectorySeparatorChar);
       // The INI file is expected beside the executable. If it is missing or the path is bad, NoINI
       // is set while the path is still returned.
       string result = AppLocalPath.Substring(0, ptr) + "\\DSpace.ini";

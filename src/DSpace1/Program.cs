@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using System.Management;
+using LanlaTia = DSpace1.GMcode;
 
 
 namespace DSpace1

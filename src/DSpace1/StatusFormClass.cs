@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using LanlaTia = DSpace1.GMcode;
 
 namespace DSpace1
 {
