@@ -753,10 +753,9 @@ namespace DSpace1
                   CurSection += 1; //goto next
                 else if (s.Length > 0)
                 {
-                  // "Default: " must start the line. The 9-character search window covers exactly
-                  // that prefix.
-                  id = s.IndexOf("Default: ", 0, 9);
-                  if (id == 0)
+                  // "Default: " must start the line; a shorter line, such as a drive's "C 5 sec",
+                  // is a drive interval setting.
+                  if (s.StartsWith("Default: "))
                   {
                     s = s.Remove(0, 9);
 
@@ -1211,8 +1210,7 @@ namespace DSpace1
 
             DrvStatuses[i] = DrvStatusType.DrvQueued;
 
-            // The event carries the queue slot (chrPtr), not the drive number.
-            thEvent = new UPDEventArgs(chrPtr, DrvStatusType.DrvQueued);
+            thEvent = new UPDEventArgs(i, DrvStatusType.DrvQueued);
             UPDEvent.Invoke(null, thEvent);
           }
         }

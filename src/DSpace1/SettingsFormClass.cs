@@ -99,6 +99,8 @@ namespace DSpace1
         DPBasePanel.DPiIconPanel[k].Click += DPiIconPanelClick;
         DPBasePanel.DPiTimerBox[k].SelectedIndexChanged += DPiTimerBox_SelectedIndexChanged;   // combobox selection changed
       }
+      DPControlTimerDecBtn.Click += DPControlTimerDecBtnClick;
+      DPControlTimerIncBtn.Click += DPControlTimerIncBtnClick;
       RelocBtn.Enable();
       RelocBtn.Click += MoveBoxClick;
       DPTimerOnOffPanel.MouseClick += DPTimerOnOffPanel_MouseClick;
@@ -966,6 +968,7 @@ namespace DSpace1
       DPControlPanel.Controls.Add(DPSetIntervalPanel);
       DPControlPanel.Controls.Add(DPTimerOnOffPanel);
       DPControlPanel.Controls.Add(DPControlTimerDecBtn);
+      DPControlPanel.Controls.Add(DPControlTimerIncBtn);
       DPControlPanel.Controls.Add(DPControlTimerBox);
       DPControlPanel.Location = new Point(5, 3);
       DPControlPanel.Margin = new Padding(0);
@@ -1028,7 +1031,7 @@ namespace DSpace1
       DPControlTimerIncBtn.FlatAppearance.BorderSize = 0;
       DPControlTimerIncBtn.FlatStyle = FlatStyle.Flat;
       DPControlTimerIncBtn.Image = (Image)resources.GetObject("DPControlTimerIncBtn.Image");
-      DPControlTimerIncBtn.Location = new Point(214, 1);
+      DPControlTimerIncBtn.Location = new Point(214, 16);
       DPControlTimerIncBtn.Margin = new Padding(0);
       DPControlTimerIncBtn.Name = "DPControlTimerIncBtn";
       DPControlTimerIncBtn.Size = new Size(16, 16);
