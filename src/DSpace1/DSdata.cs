@@ -550,11 +550,11 @@ namespace DSpace1
           j = 1;
           for (; j <= MaxDrives; j++)
           {
-            k = IntervalChoice[j];
-            if (k > 0)
+            i = IntervalChoice[j];
+            if (i > 0)
             {
               s = (DriveLetters[j])[0]
-                + " " + IntervalsString[k];
+                + " " + IntervalsString[i];
               INIoutput.WriteLine(s);
             }
           }

@@ -1,0 +1,235 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DSpace1.Tests
+{
+  /// <summary>
+  /// One test a job of ../shared/JOBS.md, through NotificationIcon as Main starts it.
+  /// </summary>
+  public class JobTests
+  {
+    private static Image Indicator(int drive)
+    {
+      return DSdata.BtnImages.BtnArray[drive].BackgroundImage;
+    }
+
+    // the image that SetIndicator gives a status block (0-6), plus 7 for a ticking drive
+    private static Image Block(int block, int drive)
+    {
+      return DSdata.BtnAlphas[block].BM1Darr[drive];
+    }
+
+    [Fact]
+    public void Start_ShowsStatusFormWithSplashAndRefreshesTheDriveGiven()
+    {
+      App.Run(() =>
+      {
+        App.Folder("C");
+        NotificationIcon app = App.Start("C");
+
+        Assert.True(app.StatusForm.Visible);
+        Assert.Equal(27, app.StatusForm.DLdataGrid.RowCount);
+        Assert.True(app.StatusForm.SplashPanel.Visible);
+        Assert.False(app.SettingsForm.Visible);
+        Assert.False(app.IDForm.Visible);
+        Assert.True(app.StatusForm.DLdataGrid.Rows[3].Visible);
+
+        App.Click(app.StatusForm.SplashPanel);
+        Assert.False(app.StatusForm.SplashPanel.Visible);
+      });
+    }
+
+    [Fact]
+    public void DriveList_RefreshShowsReadyDrivesAndCheckSetsTheirPanels()
+    {
+      App.Run(() =>
+      {
+        App.Folder("CD");
+        NotificationIcon app = App.Start();
+        DataGridView grid = app.StatusForm.DLdataGrid;
+
+        App.Tray(app, "Refresh Drive Data");
+
+        System.IO.DriveInfo fs = new System.IO.DriveInfo("/");
+        Assert.True(grid.Rows[3].Visible);
+        Assert.True(grid.Rows[4].Visible);
+        Assert.False(grid.Rows[5].Visible);
+        Assert.Equal("C:", grid.Rows[3].Cells[1].Value);
+        Assert.Equal(GMcode.KMGTPEstring(fs.TotalSize), grid.Rows[4].Cells[3].Value);
+        Assert.Equal(Block(4, 3), Indicator(3));
+
+        grid.Rows[4].Cells[1].Value = "";
+        app.StatusForm.StatusFormCrntRowIndx = 4;
+        app.StatusForm.DLconMnuRefresh.PerformClick();
+        Assert.Equal("D:", grid.Rows[4].Cells[1].Value);
+
+        App.Tray(app, "Check Drive List");
+        CheckBox[] boxes = app.SettingsForm.DPBasePanel.DPiChkBox;
+        Assert.True(boxes[3].Checked && boxes[4].Checked);
+        Assert.False(boxes[1].Checked || boxes[5].Checked);
+      });
+    }
+
+    [Fact]
+    public void DriveIndicators_LeftClickReadsOrKeepsDisabledRightClickTogglesTimer()
+    {
+      App.Run(() =>
+      {
+        App.Folder("C");
+        NotificationIcon app = App.Start();
+        Button c = DSdata.BtnImages.BtnArray[3];
+        Button e = DSdata.BtnImages.BtnArray[5];
+
+        App.Click(c);
+        Assert.Equal(DSdata.DrvStatusType.DrvUpdated, DSdata.DrvStatuses[3]);
+        Assert.Equal(Block(4, 3), Indicator(3));
+
+        App.Click(e);
+        Assert.Equal(DSdata.DrvStatusType.DrvDisabled, DSdata.DrvStatuses[5]);
+        Assert.False(app.StatusForm.DLdataGrid.Rows[5].Visible);
+
+        App.Call(e, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+        Assert.True(DSdata.Ticking[5]);
+        Assert.Equal(Block(7, 5), Indicator(5));
+        App.Call(e, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+        Assert.False(DSdata.Ticking[5]);
+      });
+    }
+
+    [Fact]
+    public void NumberFormat_FormatPanelPicksUnitRadixPanelPicksBase()
+    {
+      App.Run(() =>
+      {
+        App.Folder("C");
+        NotificationIcon app = App.Start();
+        App.Tray(app, "Refresh Drive Data");
+        DataGridViewCellCollection row = app.StatusForm.DLdataGrid.Rows[3].Cells;
+
+        App.Click(app.StatusForm.FormatControlPanel, MouseButtons.Left, 100, 10);
+        Assert.Equal(GMcode.NumericFormatClass.NFtype.GBformat, GMcode.NumericFormatClass.NFT);
+        Assert.EndsWith(" gb", (string)row[2].Value);
+        Assert.EndsWith(" gb", (string)row[3].Value);
+
+        App.Click(app.StatusForm.RadixControlPanel, MouseButtons.Left, 40, 10);
+        Assert.Equal(GMcode.NumericFormatClass.NFradix.Radix2Yx10, GMcode.NumericFormatClass.NFR);
+        Assert.EndsWith(" GB", (string)row[3].Value);
+        App.Click(app.StatusForm.RadixControlPanel, MouseButtons.Left, 10, 10);
+        Assert.EndsWith(" gb", (string)row[3].Value);
+
+        App.Click(app.StatusForm.FormatControlPanel, MouseButtons.Left, 10, 10);
+        Assert.EndsWith(" b", (string)row[3].Value);
+        App.Click(app.StatusForm.FormatControlPanel, MouseButtons.Left, 230, 10);
+        Assert.Equal(GMcode.NumericFormatClass.NFtype.AutoFormat, GMcode.NumericFormatClass.NFT);
+      });
+    }
+
+    [Fact]
+    public void TimedRefresh_QueuesAndUpdatesOnlyTheTickingDrive()
+    {
+      App.Run(() =>
+      {
+        App.Folder("CD");
+        NotificationIcon app = App.Start();
+        App.Tray(app, "Refresh Drive Data");
+        app.StatusForm.StatusFormCrntRowIndx = 3;
+        app.StatusForm.DLconMnuTimedTimerOn.PerformClick();
+        app.SettingsForm.DPBasePanel.DPiTimerBox[3].SelectedIndex = 1;  // 0.25 sec, one tick
+        Image queuedImage = null;
+        int queuedDrive = 0;
+        DSdata.UPDEvent += (s, e) => { queuedDrive = e.Index; queuedImage = Indicator(3); };
+
+        App.Click(app.StatusForm.SFbtnToggleTimer);
+        Assert.True(DSdata.DrvTimer.Enabled);
+        Assert.True(App.Pump(() => queuedImage != null && DSdata.DrvStatuses[3] == DSdata.DrvStatusType.DrvUpdated && !DSdata.Queued[3]));
+
+        Assert.Equal(3, queuedDrive);
+        Assert.Equal(Block(5 + 7, 3), queuedImage);
+        Assert.Equal(Block(4 + 7, 3), Indicator(3));
+        Assert.Equal(Block(4, 4), Indicator(4));
+        Assert.Equal(Block(0, 1), Indicator(1));
+        app.StatusForm.DLconMnuTimedTimerOff.PerformClick();
+        Assert.False(DSdata.Ticking[3]);
+        App.Click(app.StatusForm.SFbtnToggleTimer);
+        Assert.False(DSdata.DrvTimer.Enabled);
+      });
+    }
+
+    [Fact]
+    public void SettingsForm_PanelsIntervalBoxArrowsAndPad()
+    {
+      App.Run(() =>
+      {
+        App.Folder("");
+        NotificationIcon app = App.Start();
+        SettingsFormClass sf = app.SettingsForm;
+        ComboBox global = sf.DPControlTimerBox;
+        sf.SetPanelState(3, true);
+
+        global.SelectedIndex = 5;
+        App.Click(sf.DPControlTimerIncBtn);
+        Assert.Equal(6, global.SelectedIndex);
+        App.Click(sf.DPControlTimerDecBtn);
+        App.Click(sf.DPControlTimerDecBtn);
+        Assert.Equal(4, global.SelectedIndex);
+        Assert.Same(sf.DPControlPanel, sf.DPControlTimerIncBtn.Parent);
+
+        App.MouseClick(sf.DPSetIntervalPanel, MouseButtons.Right);
+        Assert.Equal(4, sf.DPBasePanel.DPiTimerBox[3].SelectedIndex);
+        Assert.Equal(4, DSdata.IntervalChoice[3]);
+        Assert.Equal(DSdata.IntervalStringToTicks(4), DSdata.RefreshTicks[3]);
+        Assert.Equal(0, DSdata.IntervalChoice[4]);
+
+        global.SelectedIndex = 0;
+        App.Click(global);
+        Assert.Equal(ComboBoxStyle.DropDown, global.DropDownStyle);
+        global.Text = "7 sec";
+        App.Call(global, "OnKeyPress", new KeyPressEventArgs('\r'));
+        Assert.Equal("7 sec", global.SelectedItem);
+        Assert.Equal("7 sec", sf.DPBasePanel.DPiTimerBox[9].Items[1]);
+        Assert.Equal(5, DSdata.IntervalChoice[3]);
+
+        NineBtnCtrl.Btn9Panel pad = (NineBtnCtrl.Btn9Panel)App.Field(sf, "RelocBtn");
+        Rectangle screen = Screen.PrimaryScreen.WorkingArea;
+        App.Call(pad.Btn9Arr[1], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+        Assert.True(App.Pump(() => sf.Location == screen.Location));
+        App.Call(pad.Btn9Arr[1], "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+
+        App.Click(pad.Btn9Arr[9]);
+        Assert.True(sf.SettingsFormMoving);
+        Assert.Equal(FormBorderStyle.Sizable, sf.FormBorderStyle);
+        App.Click(pad.Btn9Arr[9]);
+        Assert.Equal(FormBorderStyle.Fixed3D, sf.FormBorderStyle);
+      });
+    }
+
+    [Fact]
+    public void IDForm_ShowsTheDiskIDFileAndKeepsKnownDisksInTheIni()
+    {
+      App.Run(() =>
+      {
+        App.Folder("C", "");
+        File.WriteAllText(Path.Combine(App.Dir, "C:", "ID123456.DSK"), "00000000 01-01-26 00:00:00 ID123456.DSK ID: " + "My test disk".PadRight(36));
+        NotificationIcon app = App.Start();
+
+        App.Tray(app, "Refresh Drive Data");
+        App.Click(app.StatusForm.SFbtnIDform);
+        Assert.True(app.IDForm.Visible);
+        DataGridViewCellCollection row = app.IDForm.IDGridView.Rows[3].Cells;
+        Assert.True(app.IDForm.IDGridView.Rows[3].Visible);
+        Assert.Equal("ID123456", row[2].Value);
+        Assert.Equal("My test disk", row[3].Value);
+        DSdata.SaveSections(DSdata.INIname);
+        app = App.Start();
+        DataGridViewRow known = app.IDForm.IDGridView.Rows[28];
+        Assert.True(known.Visible);
+        Assert.Equal("ID123456", known.Cells[2].Value);
+        Assert.Equal("My test disk", known.Cells[3].Value);
+      });
+    }
+  }
+}
