@@ -248,7 +248,7 @@ namespace NineBtnCtrl
                         {
                         Active[t] = true;
                         Active[u] = true;
-                        if (!Vert) { rX = 1; rY = 1;cX = 2;  }
+                        if (!Vert) { rX = 1; rY = 1;cY = 2;  }
                         } // case 2
                     //  case 1 && nFacW == 2
                     else if (Vert)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -37,7 +38,7 @@ namespace DSpace1.Tests
         done.Wait();
       }
       if (failure != null)
-        throw new Exception(failure.Message, failure);
+        ExceptionDispatchInfo.Capture(failure).Throw();
     }
 
     /// <summary>
@@ -122,9 +123,9 @@ namespace DSpace1.Tests
     /// <summary>
     /// Runs the message loop until the condition holds, for at most ten seconds.
     /// </summary>
-    internal static bool Pump(Func<bool> until)
+    internal static bool Pump(Func<bool> until, double seconds = 10)
     {
-      DateTime end = DateTime.Now.AddSeconds(10);
+      DateTime end = DateTime.Now.AddSeconds(seconds);
       while (!until() && DateTime.Now < end)
       {
         Application.DoEvents();

@@ -231,5 +231,133 @@ namespace DSpace1.Tests
         Assert.Equal("My test disk", known.Cells[3].Value);
       });
     }
+
+    [Fact]
+    public void SaveAndExit_WritesEverySectionAndTheNextStartRestoresThem()
+    {
+      App.Run(() =>
+      {
+        App.Folder("CD", "[Intervals]\n5 sec\n\n[Timer]\nC 5 sec\n\n");
+        string ini = Path.Combine(App.Dir, "DSpace.ini");
+        NotificationIcon app = App.Start();
+        Assert.Equal("5 sec", app.SettingsForm.DPBasePanel.DPiTimerBox[3].SelectedItem);
+        Assert.Equal("5 sec", DSdata.IntervalsString[DSdata.IntervalChoice[3]]);
+
+        App.Tray(app, "Refresh Drive Data");
+        App.Call(DSdata.BtnImages.BtnArray[3], "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+        app.SettingsForm.Location = new Point(10, 20);
+        App.Tray(app, "Exit");
+        string saved = File.ReadAllText(ini);
+        foreach (string section in DSdata.SectionNames)
+          Assert.Contains(section, saved);
+
+        app = App.Start();
+        Assert.True(DSdata.DriveEnabled[3] && DSdata.DriveEnabled[4]);
+        Assert.False(DSdata.DriveEnabled[5]);
+        Assert.True(DSdata.Ticking[3]);
+        Assert.False(DSdata.Ticking[4]);
+        Assert.Equal("5 sec", app.SettingsForm.DPBasePanel.DPiTimerBox[3].SelectedItem);
+        Assert.Equal(new Point(10, 20), app.SettingsForm.Location);
+
+        File.WriteAllText(ini, "");
+        App.Call(app.StatusForm.SaveExitPanel, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 20, 0));
+        App.Click(app.StatusForm.SaveExitPanel, MouseButtons.Left, 5, 20);
+        Assert.True(app.StatusForm.IsDisposed);
+        Assert.Equal("", File.ReadAllText(ini));
+
+        app = App.Start();
+        App.Call(app.StatusForm.SaveExitPanel, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0));
+        App.Click(app.StatusForm.SaveExitPanel, MouseButtons.Left, 5, 5);
+        Assert.StartsWith("[Display]", File.ReadAllText(ini));
+      });
+    }
+
+    [Fact]
+    public void ShowAndHide_TrayIconClickHidesStatusFormWithItsSatellitesAndShowsItAgain()
+    {
+      App.Run(() =>
+      {
+        App.Folder("");
+        NotificationIcon app = App.Start();
+        App.Call(app, "IconDoubleClick", null, EventArgs.Empty);
+        App.Tray(app, "Settings");
+        Assert.True(app.SettingsForm.Visible && app.IDForm.Visible);
+
+        App.Call(app, "IconClick", null, EventArgs.Empty);
+        Assert.False(app.StatusForm.Visible || app.SettingsForm.Visible || app.IDForm.Visible);
+        App.Call(app, "IconClick", null, EventArgs.Empty);
+        Assert.True(app.StatusForm.Visible);
+
+        App.Tray(app, "Show/Hide");
+        Assert.False(app.StatusForm.Visible);
+        App.Tray(app, "Show/Hide");
+        Assert.True(app.StatusForm.Visible);
+      });
+    }
+
+    [Fact]
+    public void DeviceChange_VolumeArrivalEnablesAndRemovalSuspendsTheDrivesInTheMask()
+    {
+      App.Run(() =>
+      {
+        App.Folder("C");
+        NotificationIcon app = App.Start();
+        StatusFormClass.DEV_BROADCAST_VOLUME volume = new StatusFormClass.DEV_BROADCAST_VOLUME();
+        volume.dbcv_size = Marshal.SizeOf(volume);
+        volume.dbcv_devicetype = 2;        // DBT_DEVTYP_VOLUME
+        volume.dbcv_unitmask = 1 << 2;     // C:
+        IntPtr lParam = Marshal.AllocHGlobal(volume.dbcv_size);
+        Marshal.StructureToPtr(volume, lParam, false);
+        try
+        {
+          App.Call(app.StatusForm, "WndProc", Message.Create(app.StatusForm.Handle, 0x0219, (IntPtr)0x8000, lParam));
+          Assert.Equal(DSdata.DrvStatusType.DrvUpdated, DSdata.DrvStatuses[3]);
+          Assert.True(app.StatusForm.DLdataGrid.Rows[3].Visible);
+          Assert.Equal(DSdata.DrvStatusType.DrvDisabled, DSdata.DrvStatuses[4]);
+
+          App.Call(app.StatusForm, "WndProc", Message.Create(app.StatusForm.Handle, 0x0219, (IntPtr)0x8004, lParam));
+          Assert.Equal(DSdata.DrvStatusType.DrvSuspended, DSdata.DrvStatuses[3]);
+          Assert.Equal(Block(3, 3), Indicator(3));
+        }
+        finally
+        {
+          Marshal.FreeHGlobal(lParam);
+        }
+      });
+    }
+
+    [Fact]
+    public void NineBtnCtrl_HeldButtonRepeatsClickWithItsDirectionInEachLayout()
+    {
+      App.Run(() =>
+      {
+        NineBtnCtrl.Btn9Panel pad = new NineBtnCtrl.Btn9Panel();
+        pad.Enable();
+        System.Collections.Generic.List<Point> moves = new System.Collections.Generic.List<Point>();
+        pad.Click += (s, e) => moves.Add(new Point(pad.Dx, pad.Dy));
+        App.Call(pad.Btn9Arr[1], "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+        Assert.True(App.Pump(() => moves.Count >= 3));
+        App.Call(pad.Btn9Arr[1], "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+        Assert.All(moves, m => Assert.Equal(new Point(-1, 1), m));
+        int count = moves.Count;
+        App.Pump(() => moves.Count > count, 0.2);
+        Assert.Equal(count, moves.Count);
+
+        NineBtnCtrl.Btn9Panel across = new NineBtnCtrl.HorizPanel();
+        Assert.Equal(new[] { 2, 7 }, Active(across));
+        Assert.True(across.BtnRect[2].Right <= across.BtnRect[7].Left && across.BtnRect[7].Right <= across.Width);
+        Assert.Equal(7, across.RepBtnNo(45, 10));
+
+        NineBtnCtrl.Btn9Panel upDown = new NineBtnCtrl.VertPanel();
+        Assert.Equal(new[] { 4, 5 }, Active(upDown));
+        Assert.True(upDown.BtnRect[4].Bottom <= upDown.BtnRect[5].Top && upDown.BtnRect[5].Bottom <= upDown.Height);
+        Assert.Equal(8, Active(pad).Length);
+      });
+    }
+
+    private static int[] Active(NineBtnCtrl.Btn9Panel pad)
+    {
+      return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(1, 8), j => pad.Active[j]));
+    }
   }
 }
