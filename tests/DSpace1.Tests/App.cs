@@ -47,6 +47,8 @@ namespace DSpace1.Tests
     /// </summary>
     internal static void Folder(string drives, string ini = null)
     {
+      if (Dir != null)
+        Directory.Delete(Dir, true);
       Dir = Path.Combine(Path.GetTempPath(), "dspace-" + Guid.NewGuid().ToString("N"));
       foreach (char d in drives)
         Directory.CreateDirectory(Path.Combine(Dir, d + ":"));

@@ -135,7 +135,6 @@ namespace DSpace1.Tests
       {
         App.Folder("CD");
         NotificationIcon app = App.Start();
-        App.Tray(app, "Refresh Drive Data");
         app.StatusForm.StatusFormCrntRowIndx = 3;
         app.StatusForm.DLconMnuTimedTimerOn.PerformClick();
         app.SettingsForm.DPBasePanel.DPiTimerBox[3].SelectedIndex = 1;  // 0.25 sec, one tick
@@ -150,7 +149,7 @@ namespace DSpace1.Tests
         Assert.Equal(3, queuedDrive);
         Assert.Equal(Block(5 + 7, 3), queuedImage);
         Assert.Equal(Block(4 + 7, 3), Indicator(3));
-        Assert.Equal(Block(4, 4), Indicator(4));
+        Assert.Equal(Block(0, 4), Indicator(4));
         Assert.Equal(Block(0, 1), Indicator(1));
         app.StatusForm.DLconMnuTimedTimerOff.PerformClick();
         Assert.False(DSdata.Ticking[3]);
