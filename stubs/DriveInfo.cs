@@ -52,11 +52,15 @@ namespace DSpace1
     {
       string path = RealPath() + "/";
       System.IO.DriveInfo best = null;
+      string bestMount = "";
       foreach (System.IO.DriveInfo d in System.IO.DriveInfo.GetDrives())
       {
         string mount = d.Name.TrimEnd('/') + "/";
-        if (path.StartsWith(mount, StringComparison.Ordinal) && (best == null || mount.Length > best.Name.TrimEnd('/').Length + 1))
+        if (path.StartsWith(mount, StringComparison.Ordinal) && mount.Length > bestMount.Length)
+        {
           best = d;
+          bestMount = mount;
+        }
       }
       if (best == null)
         throw new IOException("The device is not ready.");
