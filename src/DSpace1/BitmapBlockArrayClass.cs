@@ -289,7 +289,8 @@ namespace DSpace1
                             {
                                 try
                                 {
-                                    PutBitmap(GetCopy(src, x, y, x2, y2), BM1Darr[Incr], 0, 0);
+                                    using (Bitmap block = GetCopy(src, x, y, x2, y2))
+                                        PutBitmap(block, BM1Darr[Incr], 0, 0);
                                 }
                                 catch { ok = false; }
                                 // filled records the highest index written. IndexToIJ and
@@ -398,8 +399,9 @@ namespace DSpace1
         {
             x = 0;
             y = 0;
-            // An index beyond filled gives (0,0), which is the top-left block's position.
-            if ((b >= 1) & (b <= filled))
+            // Any block of the grid has its place, diced or not; an index outside 1..maxIndx gives
+            // (0,0).
+            if ((b >= 1) & (b <= maxIndx))
             {
                 // For example, b=8, nImgsX=5, bmWid=160 and bmHt=150 give column 7%5=2, so x=320,
                 // and row 7/5=1, so y=150.
@@ -413,7 +415,7 @@ namespace DSpace1
         {
             x = 0;
             y = 0;
-            if ((BB != null) && (b >= 1) & (b <= BB.filled))
+            if ((BB != null) && (b >= 1) & (b <= BB.maxIndx))
             {
                 x = (int)(b - 1) % BB.nImgsX;
                 x = x * BB.bmWid;
@@ -574,50 +576,56 @@ namespace DSpace1
             if (SPinUse != 0) { return; }
             SPinUse++; // max 1
             // until next line.... can be several ms, SPinUse is blocked
-            if (ImageBitmap == null)
+            try
             {
-                // When there is no full image yet, one is built to exactly hold the grid: 5x4
-                // blocks of 160x150 give 800x600.
-                imgWid = nImgsX * bmWid;
-                imgHt = nImgsY * bmHt;
-                ImageBitmap = new System.Drawing.Bitmap((int)imgWid, (int)imgHt);
-            }
-            if (ImageBitmap != null)
-            {
-                int b = start;
-                int sw = (int)imgWid / bmWid;
-                int sh = (int)imgHt / bmHt;
-                bool ok = (BM1Darr != null);
-                if (ok)
+                if (ImageBitmap == null)
                 {
-                    int x = 0;
-                    int y = 0;
-                    int ix = 1;
-                    int iy = 1;
-                    int x2 = (int)bmWid - 1;
-                    int y2 = (int)bmHt - 1;
-                    while (ok && (ix <= sw) && (iy <= sh) && (b <= maxIndx))
-                    { // copy the image block from the member of the bitmap array to the 
-                      // full array image position
+                    // When there is no full image yet, one is built to exactly hold the grid: 5x4
+                    // blocks of 160x150 give 800x600.
+                    imgWid = nImgsX * bmWid;
+                    imgHt = nImgsY * bmHt;
+                    ImageBitmap = new System.Drawing.Bitmap((int)imgWid, (int)imgHt);
+                }
+                if (ImageBitmap != null)
+                {
+                    int b = start;
+                    int sw = (int)imgWid / bmWid;
+                    int sh = (int)imgHt / bmHt;
+                    bool ok = (BM1Darr != null);
+                    if (ok)
+                    {
+                        int x = 0;
+                        int y = 0;
+                        int ix = 1;
+                        int iy = 1;
+                        int x2 = (int)bmWid - 1;
+                        int y2 = (int)bmHt - 1;
+                        while (ok && (ix <= sw) && (iy <= sh) && (b <= maxIndx))
+                        { // copy the image block from the member of the bitmap array to the 
+                          // full array image position
 
-                        ok = (BM1Darr[b] != null);
-                        if (ok)
-                        {
-                            try
+                            ok = (BM1Darr[b] != null);
+                            if (ok)
                             {
-                                PutBitmap(BM1Darr[b], ImageBitmap, x, y);
+                                try
+                                {
+                                    PutBitmap(BM1Darr[b], ImageBitmap, x, y);
+                                }
+                                catch { ok = false; }
                             }
-                            catch { ok = false; }
-                        }
-                        ix++; x += (int)bmWid; x2 += (int)bmWid; b++;
-                        if (ix > sw)
-                        {
-                            ix = 1; iy++; y += (int)bmHt; y2 += (int)bmHt; x = 0; x2 = (int)bmWid - 1;
+                            ix++; x += (int)bmWid; x2 += (int)bmWid; b++;
+                            if (ix > sw)
+                            {
+                                ix = 1; iy++; y += (int)bmHt; y2 += (int)bmHt; x = 0; x2 = (int)bmWid - 1;
+                            }
                         }
                     }
                 }
             }
-            SPinUse--;
+            finally
+            {
+                SPinUse--;
+            }
         }
 
         public int ClickItem2d(int xofs, int yofs)  //  hit test; return index of 2d array 1 array item >=1 to max

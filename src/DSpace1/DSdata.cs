@@ -347,14 +347,12 @@ namespace DSpace1
 
     private static void DriveWatcher_EventArrived(object sender, EventArrivedEventArgs e)
     {
-      PropertyData target = e.NewEvent.Properties["TargetInstance"];
+      PropertyData target = e.NewEvent.Properties["DriveName"];
       if (target != null)
       {
-        ManagementBaseObject volume = target.Value as ManagementBaseObject;
-        DriveInfo di = new DriveInfo((string)volume.Properties["DeviceID"].Value);
-        // GMC.BYTE of the drive letter is used directly as the array index here, with no 64 offset
-        // applied before NoOK.
-        int drvno = GMC.BYTE(di.Name[0]);
+        DriveInfo di = new DriveInfo((string)target.Value);
+        // Subtracting 64 maps the drive letter to its drive number, so 'A' gives 1.
+        int drvno = GMC.BYTE(di.Name[0]) - 64;
         if (NoOK(drvno))
         {
           DiskSizes[drvno] = di.TotalSize;
@@ -477,10 +475,8 @@ namespace DSpace1
         if (vret
           == DialogResult.OK)
         { fn = sfdlg.FileName; }
-        //don't need to check cancel
-
-        fi = new FileInfo(INIname);
-        if (fi.Exists == false)
+        // a cancelled dialog saves to the initial directory
+        else
           fn =
             sfdlg.InitialDirectory + "\\DSpace.ini";
       }
@@ -594,7 +590,8 @@ namespace DSpace1
         INIoutput.WriteLine();  //another LF
 
       }//for loop that writes out sections
-      INICloseOutput();
+      if (ferr == 0)
+        INICloseOutput();
     }
 
 
@@ -614,7 +611,7 @@ namespace DSpace1
         found = (lstr == SectionNames[result].ToUpper());
         if (found == false) result++;
       }
-      return result;
+      return found ? result : (int)INIsections.NoSection;
     } //function INIsectionIndex:Integer
 
     /// <summary>
@@ -822,8 +819,8 @@ namespace DSpace1
                       if (k2 > 64) k2 -= 64;
                     }
 
-                    // Only the start of a range is checked against NoOK; the end letter is not.
-                    if (NoOK(k1))
+                    // Both ends of a range are checked against NoOK.
+                    if (NoOK(k1) && NoOK(k2))
                     {
                       for (; k1 <= k2; k1++)
                         Ticking[k1] = true;
@@ -864,7 +861,7 @@ namespace DSpace1
                         k2 -= 64;
                     }
 
-                    if (NoOK(k1))
+                    if (NoOK(k1) && NoOK(k2))
                     {
                       for (; k1 <= k2; k1++)
                       {
@@ -934,7 +931,7 @@ namespace DSpace1
     public static string GetIntervalString(int i)
     {
       string result = "";
-      if (i >= 1 & i <= IntervalsString.Length)
+      if (i >= 1 & i < IntervalsString.Length)
         result += IntervalsString[i];
       return result;
     }
@@ -1007,6 +1004,7 @@ namespace DSpace1
             // defaults in the list, which is the order SaveSections relies on when it writes only
             // the leading added entries.
             AddInterval(1, s);
+            ((SettingsFormClass)SettingsFormRef).UpdateTimerBoxesAfterEdit();
             result = 1;
           }
 
@@ -1056,6 +1054,8 @@ namespace DSpace1
 
           Queued[val] = false;
           Submitted[val] = false;
+          // the pass visits slot k again, where the next drive now sits
+          crntSubmission = val;
           return;
       }
 
@@ -1566,7 +1566,7 @@ namespace DSpace1
 
       bool rightType = false;
 
-      rtPt.X = SFpt.X;
+      rtPt = SFpt;
       rightType = (btn >= 6 && btn <= 8);
 
       // Right-side buttons toggle between SFpt and the screen edge. From any other position the
@@ -1635,7 +1635,7 @@ namespace DSpace1
       origRight = fm.Right;
       origBottom = fm.Bottom;
 
-      if (origRight > rtPt.X && origBottom > rtPt.X)
+      if (origRight > rtPt.X && origBottom > rtPt.Y)
         fm.Left = rtPt.X - fm.Width;
 
       if (origBottom > rtPt.Y && origRight > rtPt.X)

@@ -6,14 +6,13 @@ using System.Management;
 namespace DSpace1
 {
 /// <summary>
-/// Static fields and properties mean the values read are those of the latest construction or set,
-/// shared by all instances.
+/// Each instance keeps the values it was constructed with.
 /// </summary>
 public class DiskIDEventArgs
- {	private static int driveNumber;
-	private static GMcode.ST24 volumeLabel;
-	private static GMcode.ST12 diskID;
-	private static GMcode.ST80 description;
+ {	private int driveNumber;
+	private GMcode.ST24 volumeLabel;
+	private GMcode.ST12 diskID;
+	private GMcode.ST80 description;
 
 	public DiskIDEventArgs(int drvNo, GMcode.ST24 vLbl, GMcode.ST12 dskID, GMcode.ST80 desc)
 	 {	driveNumber = drvNo;
@@ -36,36 +35,36 @@ public class DiskIDEventArgs
 	 }
 // Properties
 
-	public static int DriveNumber
+	public int DriveNumber
 	  {	get { return driveNumber; }
 		set { driveNumber = value; }
 	  }
 	
-	public static GMcode.ST24 VolumeLabel
+	public GMcode.ST24 VolumeLabel
 	  {	get { return volumeLabel; }
 		set { volumeLabel = value; }
 	  }
-	public static String VolumeLabelString
+	public String VolumeLabelString
 	  {	get { return volumeLabel.ToString(); }
 		// Writes through Set into the object already stored. A property must have been filled by a
 		// constructor or a setter first, or there is nothing to write into.
 		set { volumeLabel.Set(value.ToString()); }
 	  }
 
-	public static GMcode.ST12 DiskID
+	public GMcode.ST12 DiskID
 	 {	get { return diskID; }
 		set { diskID = value; }
 	 }
-	public static String DiskIDString
+	public String DiskIDString
 	 {	get { return diskID.ToString(); }
 		set { diskID.Set(value.ToString()); }
 	 }
 	
-	public static GMcode.ST80 Description
+	public GMcode.ST80 Description
 	 {	get { return description; }
 		set { description = value; }
 	 }
-	public static String DescriptionString
+	public String DescriptionString
 	 {	get { return description.ToString(); }
 		set { description.Set(value.ToString()); }
 	 }

@@ -8,7 +8,7 @@ namespace DSpace1
 	{
 		/// <summary>
 		/// Capacities a STRING(string) constructor may pick, largest first; the scan stops at the
-		/// first entry not above the text length, so a 60-char string gets 52.
+		/// smallest entry not below the text length, so a 60-char string gets 70.
 		/// </summary>
 		static public byte[] STsizes = new byte[] { 255, // 0
 											132,  // 1
@@ -114,16 +114,14 @@ namespace DSpace1
 		 public static byte[] StrToByte(string S, int size)    // "drops" unicodes from string
 		{
 			byte[] b = new byte[size];
-			// ToCharArray(0, size) requires S to have at least size characters, or it throws.
-			char[] C = S.ToCharArray(0, size);
+			char[] C = S.ToCharArray();
 			int i;
 			int sSize = S.Length;
 			if (sSize > size) sSize = size;
 			for (i = 0; (i < sSize); i++)
 			{
-				// Stores each digit's numeric value, so "12" becomes bytes 1 and 2; non-digits
-				// give -1, which casts to 255 under unchecked arithmetic.
-				b[i] = (byte)((double) Char.GetNumericValue(C[i]));
+				// Stores each character's low byte, so "AB" becomes bytes 65 and 66.
+				b[i] = BYTE(C[i]);
 			}
 			return b;
 
@@ -156,14 +154,14 @@ namespace DSpace1
 				int len = ss.Length;
 				if (len > 255) len = 255;
 				int ix = 0;
-				// Walks down the table while the text is shorter than the entry, e.g. length 20
-				// passes 255..24 and stops at 18.
-				while (ix < STsizes.Length && len < STsizes[ix]) { ix++; }
+				// Walks down the table while the next entry still holds the text, e.g. length 20
+				// passes 255..36 and stops at 24.
+				while (ix + 1 < STsizes.Length && len <= STsizes[ix + 1]) { ix++; }
 				if (ix >= STsizes.Length) { ix = 2; }
 				else
 				{
-					// ix now holds the capacity itself, not an index; if the scan ran off the end
-					// (length below 2) capacity 2 is used.
+					// ix now holds the capacity itself, not an index; a length below 2 gets
+					// capacity 2.
 					ix = STsizes[ix];
 				}
 
@@ -374,14 +372,14 @@ namespace DSpace1
 			public void UpStr()   // STRING function
 			{
 				byte L = Len;
-				for (byte i = 1; i <= L; i++)
+				for (int i = 1; i <= L; i++)
 					B[i] = UpChar(B[i]);
 			}
 
 			public void UpStr(STRING S)   // STRING function
 			{
 				int l = S.Len;
-				for (byte i = (byte)1; i <= l; i++)
+				for (int i = 1; i <= l; i++)
 					S.B[i] = UpChar(S.B[i]);
 			}
 
@@ -503,9 +501,9 @@ namespace DSpace1
 							AddChar(CHAR((byte)J));
 							J++;
 						}
-						// Together with the I++ below this skips three parts, landing on the upper
-						// bound that was already added.
-						I += 2;
+						// Together with the I++ below this skips the four parts of the range,
+						// landing past the upper bound that was already added.
+						I += 3;
 					}
 					else
 					{
@@ -524,7 +522,7 @@ namespace DSpace1
 				int I = src.Len;
 				if (dest.Len < I) I = dest.Len;
 				byte X = (byte)I;
-				for (byte i = 0; i <= X; i++)
+				for (int i = 0; i <= X; i++)
 					dest.B[i] = src.B[i];
 			}
 
@@ -554,10 +552,9 @@ namespace DSpace1
 				int srcPosn = posn; // from
 				if (posnPct > L) posnPct = L;
 				ct = posnPct - posn + 1;
-				for (int I = posn + ct; ct > 0 && I <= L; I++)
+				for (int I = posn + ct; I <= L; I++)
 				{
 					s.B[srcPosn] = s.B[I];
-					ct--;
 					srcPosn++;
 				}
 				s.Len = (byte)(srcPosn - 1);
@@ -578,10 +575,10 @@ namespace DSpace1
 					while (J > 0)
 					{
 						J--;
-						// Shifts the tail one byte right per character and bumps both B[0] and the
-						// len cache to match.
-						B[Ct + 1] = B[Ct];
-						Ct--;
+						// Shifts the tail from posn one byte right per character and bumps both B[0]
+						// and the len cache to match.
+						for (int K = Ct; K >= posn; K--) B[K + 1] = B[K];
+						Ct++;
 						B[(int)0]++;
 						len++;
 					}
@@ -612,10 +609,10 @@ namespace DSpace1
 						if (posn > L2) posn = (L2 + 1);
 						int psn = posn + ct - 1;
 						int cSrc = 1;  //  copy from pos, to
-						if (psn > L2) psn = (L2 + 1);
+						if (psn > s2.Max) psn = s2.Max;
 						ct = psn - posn + 1;
 						int frm = L2;    // start from pos
-						int to = (int)(frm + ct - 1);
+						int to = (int)(frm + ct);
 						if (to > s2.Max) to = s2.Max;
 						s2.B0 = (byte)to;  // new length
 						if (to > frm) while (frm >= posn) { s2.B[(int)to] = s2.B[(int)frm]; frm--; to--; }
@@ -648,10 +645,10 @@ namespace DSpace1
 						if (posn > L2) posn = (L2 + 1);
 						int psn = posn + ct - 1;
 						int cSrc = 1;  //  copy from pos, to
-						if (psn > L2) psn = (L2);
+						if (psn > s2.Max) psn = s2.Max;
 						ct = psn - posn + 1;
 						int frm = L2;    // start from pos
-						int to = (int)(frm + ct - 1);
+						int to = (int)(frm + ct);
 						if (to > s2.Max) to = s2.Max;
 						s2.B0 = (byte)to;  // new length
 						if (to > frm) while (frm >= posn) { s2.B[(int)to] = s2.B[(int)frm]; frm--; to--; }
@@ -667,7 +664,7 @@ namespace DSpace1
 					while (i < L2 && i < s2.Max)
 					{
 						i++;
-						s2[(byte)i] = s1[i - 1];
+						s2.B[i] = BYTE(s1[i - 1]);
 					}
 					s2.Len = (byte)i;
 				}
@@ -750,8 +747,7 @@ namespace DSpace1
 
 			public byte NextChPos(byte posn, char ch)
 			{
-				// Searches strictly after posn and returns posn itself when nothing is found, not
-				// 0.
+				// Searches strictly after posn and returns 0 when nothing is found.
 				int E = posn + 1;
 				int L = Len;
 				int P = posn;
@@ -762,7 +758,7 @@ namespace DSpace1
 						P = E;
 					E++;
 				}
-				return (byte)P;
+				return (byte)(P > posn ? P : 0);
 			}
 
 			public byte Pos(string s)   // needs to be multichar
@@ -784,7 +780,7 @@ namespace DSpace1
 						b1 = true;
 						while (i < n & b1)
 						{
-							if (B[j] != (BYTE(s[i])))
+							if (j > Len || B[j] != (BYTE(s[i])))
 							{
 								b1 = false;
 							}
@@ -811,8 +807,8 @@ namespace DSpace1
 						b2 = true;
 					}
 				}
-				return Result;       // position found + 1, if found at the last place
-			}       // so you need to check, Len <= Pos+t.Len - 1 to check
+				return Result;       // position of the first whole match, 0 if none
+			}
 
 			public byte Pos(STRING S)
 			{
@@ -826,12 +822,12 @@ namespace DSpace1
 					p = NextChPos((byte)p, S[(byte)1]);
 					if (p > 0)
 					{
-						int i = 1;//string
+						int i = 2;//string
 						int j = p + 1;//player
 						b1 = true;
 						while (i <= n & b1)
 						{
-							if (B[j] != (S[(byte)i]))
+							if (j > Len || B[j] != (S[(byte)i]))
 							{
 								b1 = false;
 							}
@@ -855,8 +851,8 @@ namespace DSpace1
 						b2 = true;
 					}
 				}
-				return Result;       // position found + 1, if found at the last place
-			}       // so you need to check, Len <= Pos+t.Len - 1 to check
+				return Result;       // position of the first whole match, 0 if none
+			}
 
 			public void Pad(ref STRING InStr, string scantype, int len)
 			{

@@ -188,9 +188,9 @@ namespace DSpace1
         DPBasePanel.DPiTimerBox[i].Items[0] = "";
       }
       int num2 = DPControlTimerBox.SelectedIndex;
-      // This applies the same fallback to the global box: index 0 is not an interval, so entry 3
-      // is used.
-      if (num2 == 0)
+      // This applies the same fallback to the global box: index 0 is not an interval and -1 is
+      // none, so entry 3 is used.
+      if (num2 <= 0)
       {
         num2 = 3;
         DPControlTimerBox.SelectedIndex = num2;
@@ -267,6 +267,7 @@ namespace DSpace1
             setDrivePanelDPicon(k, false);
           }
         }
+        setDrivePanelDPicon(k, DSdata.Ticking[k]);
         ((StatusFormClass)DSdata.StatusFormRef).SetIndicator(k);
         // This stops the following MouseLeave from overwriting the icon the click just set.
         PanelClicked = true;
@@ -363,7 +364,8 @@ namespace DSpace1
       if (k != 0)
       {
         int i = DPBasePanel.DPiTimerBox[k].SelectedIndex;
-        if (i > 0)
+        // Entry 0 is the blank placeholder, so the lowest interval is entry 1.
+        if (i > 1)
         {
           i--;
           DPBasePanel.DPiTimerBox[k].SelectedIndex = i;
@@ -846,6 +848,8 @@ namespace DSpace1
     internal void SetFormMoveState(bool toMove)
     {
       Point pt0 = new Point(0, 0);
+      // The form is shown again at the end only if it was showing before.
+      bool shown = Visible;
       // It is held true while the frame changes, so the resize handlers do not snap the size back.
       // It is cleared again at the end.
       MovingChanged = true;
@@ -882,7 +886,7 @@ namespace DSpace1
         // the change in DPControlPanel's screen Y keeps the panel where the user saw it. For
         // example, if the panel was at 200 and is now at 225, Top is reduced by 25.
         Top -= deltaY - deltaY1;
-        Visible = true;
+        Visible = shown;
       }
       else
       {
@@ -912,8 +916,10 @@ namespace DSpace1
         // This is the same correction as in the moving branch, taken after the title bar and
         // sizing frame have been removed.
         Top -= deltaY2 - deltaY1;
-        Visible = true;
+        Visible = shown;
       }
+      // The size after the frame change is the one that the resize handlers keep.
+      SettingsFormSize = Size;
       MovingChanged = false;
     }
 

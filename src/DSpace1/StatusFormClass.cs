@@ -1021,9 +1021,10 @@ namespace DSpace1
 			if (br && str.CanRead)
 			{
 				byte[] b = new byte[80];
+				int n = 0;
 				try
 				{
-					str.Read(b, 0, 80);
+					n = str.Read(b, 0, 80);
 				}
 				catch
 				{
@@ -1032,7 +1033,7 @@ namespace DSpace1
 				if (br)
 				{
 					Array.Copy(b, 0, ss.B, 1, 80);
-					ss.Len = 80;
+					ss.Len = (byte)n;
 				}
 			}
 			if (str != null)
@@ -1079,15 +1080,21 @@ namespace DSpace1
 			}
 			if (yy == 0)
 			{
-				if (fs.CanWrite)
+				try
 				{
-					fs.Seek(0, SeekOrigin.Begin);
-					// The record is stored 1-based, so the bytes are written from index 1.
-					// SetLength(80) cuts off any longer old contents.
-					fs.Write(IDdata.B, 1, 80);
-					fs.SetLength(80);
+					if (fs.CanWrite)
+					{
+						fs.Seek(0, SeekOrigin.Begin);
+						// The record is stored 1-based, so the bytes are written from index 1.
+						// SetLength(80) cuts off any longer old contents.
+						fs.Write(IDdata.B, 1, 80);
+						fs.SetLength(80);
+					}
 				}
-				fs.Close();
+				finally
+				{
+					fs.Close();
+				}
 				// A freshly written file always gets ReadOnly, Hidden and System set.
 				aa = (FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System);
 				// Characters 10 to 26 of the record are the time text that follows the eight hex
@@ -1189,11 +1196,11 @@ namespace DSpace1
 			if (br)
 			{
 				if(dd.IsReady){
-					DSdata.DiskLabels[i] = dd.VolumeLabel;
 					DSdata.DiskSpaces[i] = dd.TotalFreeSpace;
 					DSdata.DiskSizes[i] = dd.TotalSize;
 					if (DSdata.DiskLabels[i] != dd.VolumeLabel | forceRefresh)
 					{
+						DSdata.DiskLabels[i] = dd.VolumeLabel;
 						// ID data is replaced only when an ID file is found. Otherwise the
 						// previous DiskIDs and Descriptions entries stay in place.
 						if(CheckForID(i, ref s, ref ss)){

@@ -6,8 +6,8 @@ using System.Management;
 namespace DSpace1
 {
  public class UPDEventArgs
- { 	private static int index;
-	private static DSdata.DrvStatusType drvstat;
+ { 	private int index;
+	private DSdata.DrvStatusType drvstat;
 
 	public UPDEventArgs(int indx, DSdata.DrvStatusType status)
 	 {	index = indx;

@@ -156,13 +156,15 @@ namespace NineBtnCtrl
             Vert = vt;
             this.Btn9PanelSetup(wid, ht);
             } // 4 bkgrnd
-        ~Btn9Panel()
-            {
-            this.Done();
-            }
         /// <summary>
-        /// Dispose is called only if every button was released without an exception.
+        /// The buttons are released when the panel is disposed, on the thread that owns them;
+        /// nothing is released when the garbage collector finalizes it.
         /// </summary>
+        protected override void Dispose(bool disposing)
+            {
+            if (disposing) this.Done();
+            base.Dispose(disposing);
+            }
         void Done()
             {
             Valid = false;
@@ -172,7 +174,6 @@ namespace NineBtnCtrl
                 {
                 try
                     {
-                    Btn9Arr[j].Cursor.Dispose();
                     Btn9Arr[j].Dispose();
                     Active[j] = false;
                     j++;
@@ -182,10 +183,6 @@ namespace NineBtnCtrl
                     MessageBox.Show(e.Message);
                     r = -1;
                     }
-                }
-            if (r == 0) // clean quit
-                {
-                this.Dispose(false);
                 }
             } // done
         public Size PanelSize
