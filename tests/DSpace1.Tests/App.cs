@@ -108,6 +108,31 @@ namespace DSpace1.Tests
           mi.PerformClick();
     }
 
+    /// <summary>
+    /// Answers the next Save As dialog as a user does: the path typed as the file name, then Save.
+    /// </summary>
+    internal static void SaveAs(string path)
+    {
+      System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+      answer.Interval = 100;
+      answer.Tick += (s, e) =>
+      {
+        Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+        if (dialog.Text != "Save As")
+          return;
+        answer.Dispose();
+        Control fileName = null;
+        foreach (Control c in dialog.Controls)
+          if (c.GetType() == typeof(ComboBox))
+            fileName = c;  // the last box is the file name, the one before it the file type
+        fileName.Text = path;
+        foreach (Control c in dialog.Controls)
+          if (c.Text == "Save")
+            ((Button)c).PerformClick();
+      };
+      answer.Start();
+    }
+
     internal static object Field(object target, string name)
     {
       return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);

@@ -37,6 +37,8 @@ namespace DSpace1.Tests
         Assert.False(app.SettingsForm.Visible);
         Assert.False(app.IDForm.Visible);
         Assert.True(app.StatusForm.DLdataGrid.Rows[3].Visible);
+        using (SettingsFormClass hidden = new SettingsFormClass(false))
+          Assert.False(hidden.Visible);
 
         App.Click(app.StatusForm.SplashPanel);
         Assert.False(app.StatusForm.SplashPanel.Visible);
@@ -155,6 +157,11 @@ namespace DSpace1.Tests
         Assert.False(DSdata.Ticking[3]);
         App.Click(app.StatusForm.SFbtnToggleTimer);
         Assert.False(DSdata.DrvTimer.Enabled);
+
+        UPDEventArgs first = new UPDEventArgs(3, DSdata.DrvStatusType.DrvQueued);
+        new UPDEventArgs(4, DSdata.DrvStatusType.DrvUpdated);
+        Assert.Equal(3, first.Index);
+        Assert.Equal(DSdata.DrvStatusType.DrvQueued, first.Status);
       });
     }
 
@@ -168,6 +175,10 @@ namespace DSpace1.Tests
         SettingsFormClass sf = app.SettingsForm;
         ComboBox global = sf.DPControlTimerBox;
         sf.SetPanelState(3, true);
+        Assert.Equal(3, global.SelectedIndex);
+        sf.DPBasePanel.DPiTimerBox[3].SelectedIndex = 1;
+        App.Click(sf.DPBasePanel.DPiTimeDecBtn[3]);
+        Assert.Equal(1, sf.DPBasePanel.DPiTimerBox[3].SelectedIndex);
 
         global.SelectedIndex = 5;
         App.Click(sf.DPControlTimerIncBtn);
@@ -201,6 +212,9 @@ namespace DSpace1.Tests
         App.Click(pad.Btn9Arr[9]);
         Assert.True(sf.SettingsFormMoving);
         Assert.Equal(FormBorderStyle.Sizable, sf.FormBorderStyle);
+        Size moving = sf.Size;
+        sf.Width += 40;
+        Assert.Equal(moving, sf.Size);
         App.Click(pad.Btn9Arr[9]);
         Assert.Equal(FormBorderStyle.Fixed3D, sf.FormBorderStyle);
       });
@@ -224,6 +238,7 @@ namespace DSpace1.Tests
         Assert.Equal("My test disk", row[3].Value);
         DSdata.SaveSections(DSdata.INIname);
         app = App.Start();
+        Assert.Equal("ID123456", app.IDForm.IDGridView.Rows[3].Cells[2].Value);
         DataGridViewRow known = app.IDForm.IDGridView.Rows[28];
         Assert.True(known.Visible);
         Assert.Equal("ID123456", known.Cells[2].Value);
@@ -257,6 +272,9 @@ namespace DSpace1.Tests
         Assert.False(DSdata.Ticking[4]);
         Assert.Equal("5 sec", app.SettingsForm.DPBasePanel.DPiTimerBox[3].SelectedItem);
         Assert.Equal(new Point(10, 20), app.SettingsForm.Location);
+        using (new FileStream(ini, FileMode.Open, FileAccess.Read, FileShare.None))
+          DSdata.SaveSections(ini);
+        Assert.False(DSdata.INIopen);
 
         File.WriteAllText(ini, "");
         App.Call(app.StatusForm.SaveExitPanel, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 20, 0));
@@ -268,6 +286,14 @@ namespace DSpace1.Tests
         App.Call(app.StatusForm.SaveExitPanel, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0));
         App.Click(app.StatusForm.SaveExitPanel, MouseButtons.Left, 5, 5);
         Assert.StartsWith("[Display]", File.ReadAllText(ini));
+
+        App.Folder("C");
+        app = App.Start();
+        string chosen = Path.Combine(App.Dir, "chosen.ini");
+        App.SaveAs(chosen);
+        App.Tray(app, "Exit");
+        Assert.StartsWith("[Display]", File.ReadAllText(chosen));
+        Assert.False(File.Exists(Path.Combine(App.Dir, "DSpace.ini")));
       });
     }
 
@@ -317,6 +343,12 @@ namespace DSpace1.Tests
           App.Call(app.StatusForm, "WndProc", Message.Create(app.StatusForm.Handle, 0x0219, (IntPtr)0x8004, lParam));
           Assert.Equal(DSdata.DrvStatusType.DrvSuspended, DSdata.DrvStatuses[3]);
           Assert.Equal(Block(3, 3), Indicator(3));
+
+          DiskIDEventArgs first = new DiskIDEventArgs(3, "DISK1", "ID111111", "first disk");
+          new DiskIDEventArgs(4, "DISK2", "ID222222", "second disk");
+          Assert.Equal(3, first.DriveNumber);
+          Assert.Equal("ID111111", first.DiskIDString);
+          Assert.Equal("first disk", first.DescriptionString);
         }
         finally
         {
@@ -351,6 +383,9 @@ namespace DSpace1.Tests
         Assert.Equal(new[] { 4, 5 }, Active(upDown));
         Assert.True(upDown.BtnRect[4].Bottom <= upDown.BtnRect[5].Top && upDown.BtnRect[5].Bottom <= upDown.Height);
         Assert.Equal(8, Active(pad).Length);
+
+        pad.Dispose();
+        Assert.True(pad.Btn9Arr[0].IsDisposed);
       });
     }
 

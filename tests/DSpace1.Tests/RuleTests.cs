@@ -45,6 +45,23 @@ namespace DSpace1.Tests
       Assert.Equal(3, s.Pos("cd"));
       Assert.Equal(7, s.Pos("ef"));
       Assert.Equal(0, s.Pos("xy"));
+      Assert.Equal(0, s.Pos("cx"));
+      Assert.Equal(3, s.Pos(new GMcode.STRING("cd")));
+      Assert.Equal(0, s.Pos(new GMcode.STRING("cx")));
+      Assert.Equal(0, new GMcode.STRING("ab").Pos("bc"));
+    }
+
+    [Fact]
+    public void Conversions_KeepEveryCharacterUpToTheFullLength()
+    {
+      Assert.Equal(new byte[] { 65, 66, 0, 0 }, GMcode.StrToByte("AB", 4));
+      Assert.Equal("abcdefghijklmnopqrst", Str(new GMcode.STRING("abcdefghijklmnopqrst")));
+      GMcode.ST255 big = new GMcode.ST255(new string('a', 255));
+      big.UpStr();
+      Assert.Equal(new string('A', 255), Str(big));
+      GMcode.ST255 copy = new GMcode.ST255(new string('b', 255));
+      big.CopyBytes(big, copy);
+      Assert.Equal(Str(big), Str(copy));
     }
 
     [Fact]
@@ -62,6 +79,9 @@ namespace DSpace1.Tests
       Assert.Equal("ab", Str(d));
       d.Delete(0, 1);
       Assert.Equal("ab", Str(d));
+      GMcode.STRING t = new GMcode.STRING("abcdef", 10);
+      t.Delete(t, 1, 1);
+      Assert.Equal("bcdef", Str(t));
 
       Assert.Equal("07", Str(s.TwoStr(7)));
       Assert.Equal("12", Str(s.TwoStr(12)));
@@ -71,6 +91,21 @@ namespace DSpace1.Tests
       GMcode.STRING empty = new GMcode.STRING(4);
       empty.Insert(new GMcode.STRING("wxyz1", 5), empty, 3, 1);
       Assert.Equal("wxyz", Str(empty));
+
+      GMcode.STRING two = new GMcode.STRING("ab", 4);
+      two.Insert("x", 1);
+      Assert.Equal("xab", Str(two));
+      GMcode.STRING abc = new GMcode.STRING("abc", 10);
+      abc.Insert(new GMcode.STRING("x"), abc, 1, 1);
+      Assert.Equal("xabc", Str(abc));
+      abc.Insert("y", abc, 2, 1);
+      Assert.Equal("xyabc", Str(abc));
+      GMcode.STRING none = new GMcode.STRING(4);
+      none.Insert("wx", none, 1, 2);
+      Assert.Equal("wx", Str(none));
+      GMcode.STRING padded = new GMcode.STRING("ab", 10);
+      padded.Pad(ref padded, "2 ", 5);
+      Assert.Equal("ab   ", Str(padded));
     }
 
     [Fact]
@@ -173,6 +208,9 @@ namespace DSpace1.Tests
         Assert.Equal(new Point(screen.Left, screen.Bottom - DSdata.taskbarMargin - 100), fm.Location);
         DSdata.EdgeForm(9, fm, ref pos);
         Assert.Equal(new Point(screen.Left, screen.Bottom - DSdata.taskbarMargin - 100), fm.Location);
+        fm.Left = 700;
+        DSdata.EdgeForm(4, fm, ref pos);
+        Assert.Equal(new Point(700, screen.Top), fm.Location);
         fm.Dispose();
       });
     }
@@ -223,7 +261,7 @@ namespace DSpace1.Tests
     }
 
     [Fact]
-    public void IjToIndexAndIndexToXY_ConvertWithinTheFilledGrid()
+    public void IjToIndexAndIndexToXY_ConvertWithinTheGrid()
     {
       App.Run(() =>
       {
@@ -235,6 +273,12 @@ namespace DSpace1.Tests
         Assert.Equal(new Point(2, 2), new Point(x, y));
         b.IndexToXY(5, ref x, ref y);
         Assert.Equal(Point.Empty, new Point(x, y));
+
+        b.Splice();
+        BitmapBlockArrayClass undiced = new BitmapBlockArrayClass(2, 2, 2, 2);
+        undiced.importBitmapToBitmapImage(b.ImageBitmap);
+        undiced.LoadFromImage = true;
+        Assert.Equal(Color.Black.ToArgb(), undiced[4].GetPixel(0, 0).ToArgb());
       });
     }
   }
