@@ -98,8 +98,8 @@ namespace DSpace1
                     int i = 1;
                     int x = 0;
                     int y = 0;
-                    int x2 = (int)bmWid - 1;
-                    int y2 = (int)bmHt - 1;
+                    int x2 = bmWid - 1;
+                    int y2 = bmHt - 1;
                     int ix = 1;
                     int iy = 1;
                     btnarrvalid = true;
@@ -109,18 +109,18 @@ namespace DSpace1
 
                         // Wrap to the next row after nImgsX buttons so the grid lines up with the
                         // block layout.
-                        if (ix > nImgsX) { ix = 1; iy++; y += bmHt; y2 += bmHt; x = 0; x2 = (int)bmWid - 1; }
+                        if (ix > nImgsX) { ix = 1; iy++; y += bmHt; y2 += bmHt; x = 0; x2 = bmWid - 1; }
                         BtnArray[i].FlatAppearance.BorderSize = 0;
                         BtnArray[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
                         BtnArray[i].Location = new System.Drawing.Point(x, y);
                         BtnArray[i].Margin = new System.Windows.Forms.Padding(0);
                         BtnArray[i].Padding = new System.Windows.Forms.Padding(0);
                         BtnArray[i].Name = "BtnArray[" + i.ToString() + "]";
-                        BtnArray[i].Size = new System.Drawing.Size((int)bmWid, (int)bmHt);
+                        BtnArray[i].Size = new System.Drawing.Size(bmWid, bmHt);
                         BtnArray[i].TabIndex = 0;
                         BtnArray[i].UseVisualStyleBackColor = true;
 
-                        ix++; x += (int)bmWid; x2 += (int)bmWid; 
+                        ix++; x += bmWid; x2 += bmWid; 
                         i++;
 
                     }
@@ -234,8 +234,8 @@ namespace DSpace1
                     ImgBitmapValid = ok;
                     if (ok)
                     {
-                        imgWid = (int)BM.Width;
-                        imgHt = (int)BM.Height;
+                        imgWid = BM.Width;
+                        imgHt = BM.Height;
                     }
                 }
             }
@@ -264,8 +264,8 @@ namespace DSpace1
                     int Incr = 1;
                     // The number of whole blocks that fit across and down the source. Dicing also
                     // stops at maxIndx, whichever limit comes first.
-                    int sw = (int)src.Width / bmWid;
-                    int sh = (int)src.Height / bmHt;
+                    int sw = src.Width / bmWid;
+                    int sh = src.Height / bmHt;
                     bool ok = (BM1Darr != null);
                     filled = 0;
                     if (ok)
@@ -274,15 +274,15 @@ namespace DSpace1
                         int y = 0;
                         int ix = 1;
                         int iy = 1;
-                        int x2 = (int)bmWid - 1;
-                        int y2 = (int)bmHt - 1;
+                        int x2 = bmWid - 1;
+                        int y2 = bmHt - 1;
                         // The first failed copy sets ok to false and ends dicing, so later blocks
                         // keep their earlier contents.
                         while (ok && (ix <= sw) && (iy <= sh) && (Incr <= maxIndx))
                         { // do the block copy and store it the 1d array of bitmap images
                           //   if this 2d array index Incr is not valid we have trouble
 
-                            if (BM1Darr[Incr] == null) { BM1Darr[Incr] = new System.Drawing.Bitmap((int)bmWid, (int)bmHt, src.PixelFormat); }
+                            if (BM1Darr[Incr] == null) { BM1Darr[Incr] = new System.Drawing.Bitmap(bmWid, bmHt, src.PixelFormat); }
 
                             ok = (BM1Darr[Incr] != null);
                             if (ok)
@@ -297,10 +297,10 @@ namespace DSpace1
                                 // IndexToXY accept only indices up to this value.
                                 if (ok && (Incr > filled)) { filled = Incr; }
                             }
-                            ix++; x += (int)bmWid; x2 += (int)bmWid; Incr++;
+                            ix++; x += bmWid; x2 += bmWid; Incr++;
                             if (ix > sw)
                             {
-                                ix = 1; iy++; y += (int)bmHt; y2 += (int)bmHt; x = 0; x2 = (int)bmWid - 1;
+                                ix = 1; iy++; y += bmHt; y2 += bmHt; x = 0; x2 = bmWid - 1;
                             }
                         }
                     }
@@ -390,8 +390,8 @@ namespace DSpace1
             // i and j at 0, which ijToIndex then turns into index 0.
             if ((BB != null) && (b >= 1) & (b <= BB.filled))
             {
-                i = (int)(b - 1) % BB.nImgsX + 1;
-                j = (int)(b - 1) / BB.nImgsX + 1;
+                i = (b - 1) % BB.nImgsX + 1;
+                j = (b - 1) / BB.nImgsX + 1;
             }
 
         }
@@ -405,9 +405,9 @@ namespace DSpace1
             {
                 // For example, b=8, nImgsX=5, bmWid=160 and bmHt=150 give column 7%5=2, so x=320,
                 // and row 7/5=1, so y=150.
-                x = (int)(b - 1) % nImgsX;     // CONVERT IJ TO X
+                x = (b - 1) % nImgsX;     // CONVERT IJ TO X
                 x = x * bmWid;
-                y = (int)(b - 1) / nImgsX;      // CONVERT IJ TO Y
+                y = (b - 1) / nImgsX;      // CONVERT IJ TO Y
                 y = y * bmHt;
             }
         }
@@ -417,9 +417,9 @@ namespace DSpace1
             y = 0;
             if ((BB != null) && (b >= 1) & (b <= BB.maxIndx))
             {
-                x = (int)(b - 1) % BB.nImgsX;
+                x = (b - 1) % BB.nImgsX;
                 x = x * BB.bmWid;
-                y = (int)(b - 1) / BB.nImgsX;
+                y = (b - 1) / BB.nImgsX;
                 y = y * BB.bmHt;
             }
         }
@@ -432,13 +432,13 @@ namespace DSpace1
                 int x = 0;
                 int y = 0;
                 IndexToXY(index, ref x, ref y);
-                int x2 = (int)(x + bmWid - 1);
-                int y2 = (int)(y + bmHt - 1);
-                int sw = (int)(x2 - x + 1);
-                int sh = (int)(y2 - y + 1);
+                int x2 = x + bmWid - 1;
+                int y2 = y + bmHt - 1;
+                int sw = x2 - x + 1;
+                int sh = y2 - y + 1;
                 if ((sw < 1) | (sh < 1)) { return null; }
-                Rectangle R = new Rectangle((int)x, (int)y, (int)sw, (int)sh);
-                BM = new Bitmap((int)sw, (int)sh);
+                Rectangle R = new Rectangle(x, y, sw, sh);
+                BM = new Bitmap(sw, sh);
                 Graphics g = Graphics.FromImage(BM);
                 // The shared source image is locked only while it is read.
                 lock (ImageBitmap)
@@ -489,11 +489,11 @@ namespace DSpace1
         {
             // The corners are inclusive: x1=0 and x2=159 give a width of 160. An empty or inverted
             // rectangle returns null, and PutBitmap would then get a null source.
-            int sw = (int)x2 - x1 + 1;
-            int sh = (int)y2 - y1 + 1;
+            int sw = x2 - x1 + 1;
+            int sh = y2 - y1 + 1;
             if ((sw < 1) | (sh < 1)) { return null; }
-            Rectangle R = new Rectangle((int)x1, (int)y1, (int)sw, (int)sh);
-            Bitmap BM = new Bitmap((int)sw, (int)sh);
+            Rectangle R = new Rectangle(x1, y1, sw, sh);
+            Bitmap BM = new Bitmap(sw, sh);
             Graphics g = Graphics.FromImage(BM);
             lock (src)
             {
@@ -584,13 +584,13 @@ namespace DSpace1
                     // blocks of 160x150 give 800x600.
                     imgWid = nImgsX * bmWid;
                     imgHt = nImgsY * bmHt;
-                    ImageBitmap = new System.Drawing.Bitmap((int)imgWid, (int)imgHt);
+                    ImageBitmap = new System.Drawing.Bitmap(imgWid, imgHt);
                 }
                 if (ImageBitmap != null)
                 {
                     int b = start;
-                    int sw = (int)imgWid / bmWid;
-                    int sh = (int)imgHt / bmHt;
+                    int sw = imgWid / bmWid;
+                    int sh = imgHt / bmHt;
                     bool ok = (BM1Darr != null);
                     if (ok)
                     {
@@ -598,8 +598,8 @@ namespace DSpace1
                         int y = 0;
                         int ix = 1;
                         int iy = 1;
-                        int x2 = (int)bmWid - 1;
-                        int y2 = (int)bmHt - 1;
+                        int x2 = bmWid - 1;
+                        int y2 = bmHt - 1;
                         while (ok && (ix <= sw) && (iy <= sh) && (b <= maxIndx))
                         { // copy the image block from the member of the bitmap array to the 
                           // full array image position
@@ -613,10 +613,10 @@ namespace DSpace1
                                 }
                                 catch { ok = false; }
                             }
-                            ix++; x += (int)bmWid; x2 += (int)bmWid; b++;
+                            ix++; x += bmWid; x2 += bmWid; b++;
                             if (ix > sw)
                             {
-                                ix = 1; iy++; y += (int)bmHt; y2 += (int)bmHt; x = 0; x2 = (int)bmWid - 1;
+                                ix = 1; iy++; y += bmHt; y2 += bmHt; x = 0; x2 = bmWid - 1;
                             }
                         }
                     }
@@ -637,9 +637,9 @@ namespace DSpace1
             // 1-based column and row. For example, with 160x150 blocks and 5 columns, (330,200)
             // gives column 3, row 2, index 8. A negative offset returns 0. The result is not
             // compared with maxIndx here.
-            if (yofs >= 0) {  iy = (int)yofs / bmHt + 1; } else { return 0; }; 
-            if (xofs >= 0) { ix = (int)xofs / bmWid + 1; } else { return 0; }
-            result = (int)(iy - 1) * nImgsX + ix;
+            if (yofs >= 0) {  iy = yofs / bmHt + 1; } else { return 0; }; 
+            if (xofs >= 0) { ix = xofs / bmWid + 1; } else { return 0; }
+            result = (iy - 1) * nImgsX + ix;
             return result;
         }
     }

@@ -158,7 +158,7 @@ namespace DSpace1
 		while ((flag0 == 0) && (i <= 26))	// init icon panels
 		{
 			DPiIconPanel[i].BackgroundImageLayout = ImageLayout.Center;
-			DPiIconPanel[i].BackgroundImage = (Image)DSpace1.TGY;
+			DPiIconPanel[i].BackgroundImage = DSpace1.TGY;
 			DPiIconPanel[i].BorderStyle = BorderStyle.FixedSingle;
 			// Child positions are relative to the slot panel: label at x 8, icon at 28..56, timer
 			// box at 84..164, arrows at 170.
@@ -185,7 +185,7 @@ namespace DSpace1
 			DPiTimerBox[i].FormattingEnabled = true;
 			// Each box gets its own copy of the interval list, so the boxes can hold different
 			// selections.
-			DPiTimerBox[i].Items.AddRange((object[])DSdata.IntervalsString);
+			DPiTimerBox[i].Items.AddRange(DSdata.IntervalsString);
 			DPiTimerBox[i].Location = new System.Drawing.Point(84, 7);
 			DPiTimerBox[i].Name = "DPiTimerBox["+ i.ToString() +"]";
 			DPiTimerBox[i].Size = new System.Drawing.Size(80, 21);
@@ -206,7 +206,7 @@ namespace DSpace1
 		{
 			DPiTimeDecBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeDecBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			DPiTimeDecBtn[i].Image = (Image)DSpace1.AR4E;
+			DPiTimeDecBtn[i].Image = DSpace1.AR4E;
 			// The decrement arrow sits on the top half of the 36-pixel slot and the increment
 			// arrow at y 16 on the bottom half.
 			DPiTimeDecBtn[i].Location = new System.Drawing.Point(170, 1);
@@ -230,7 +230,7 @@ namespace DSpace1
 		{
 			DPiTimeIncBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeIncBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			DPiTimeIncBtn[i].Image = (Image)DSpace1.AR5E;
+			DPiTimeIncBtn[i].Image = DSpace1.AR5E;
 			DPiTimeIncBtn[i].Location = new System.Drawing.Point(170, 16);
 			DPiTimeIncBtn[i].Margin = new System.Windows.Forms.Padding(0);
 			DPiTimeIncBtn[i].Name = "DPiTimeIncBtn[" + i.ToString() + "]";

@@ -953,10 +953,10 @@ namespace DSpace1
 
       while (result < IntervalsString.Length && found == false)
       {
-        found = (StringToTicks((string)IntervalsString[result]) == x);
+        found = (StringToTicks(IntervalsString[result]) == x);
         if (found)
         {
-          s = (string)IntervalsString[result];
+          s = IntervalsString[result];
         }
         else
           result += 1;
@@ -1277,7 +1277,7 @@ namespace DSpace1
         // calls must alternate to avoid running the handler twice per tick.
         DrvTimer.Tick += new EventHandler( DrvTimer_Tick);
         ((StatusFormClass)StatusFormRef).SFbtnToggleTimer.BackgroundImage
-          = (Image)DSpace1.CLK24GR;
+          = DSpace1.CLK24GR;
       }
 
       public static void TimerOff()
@@ -1286,7 +1286,7 @@ namespace DSpace1
         DrvTimer.Stop();
         DrvTimer.Enabled = false;
         ((StatusFormClass)StatusFormRef).SFbtnToggleTimer.BackgroundImage
-          = (Image)DSpace1.CLK24GY;
+          = DSpace1.CLK24GY;
       }
 
       #endregion
@@ -1375,7 +1375,7 @@ namespace DSpace1
         int result = 1;
         if ((i >= 0) && (i < IntervalsString.Length))
         {
-          result = StringToTicks((string)IntervalsString[i]);
+          result = StringToTicks(IntervalsString[i]);
         }
         return result;
       }

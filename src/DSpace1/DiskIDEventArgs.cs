@@ -48,7 +48,7 @@ public class DiskIDEventArgs
 	  {	get { return volumeLabel.ToString(); }
 		// Writes through Set into the object already stored. A property must have been filled by a
 		// constructor or a setter first, or there is nothing to write into.
-		set { volumeLabel.Set(value.ToString()); }
+		set { volumeLabel.Set(value); }
 	  }
 
 	public GMcode.ST12 DiskID
@@ -57,7 +57,7 @@ public class DiskIDEventArgs
 	 }
 	public String DiskIDString
 	 {	get { return diskID.ToString(); }
-		set { diskID.Set(value.ToString()); }
+		set { diskID.Set(value); }
 	 }
 	
 	public GMcode.ST80 Description
@@ -66,7 +66,7 @@ public class DiskIDEventArgs
 	 }
 	public String DescriptionString
 	 {	get { return description.ToString(); }
-		set { description.Set(value.ToString()); }
+		set { description.Set(value); }
 	 }
 }
 }

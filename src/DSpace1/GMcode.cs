@@ -332,15 +332,15 @@ namespace DSpace1
 			{
 				// Len always rereads B[0], so direct writes to B[0] (as B0 or Insert do) are seen
 				// here; the private len field is only a cache.
-				get { len = (B[(int)0]); return len; }
-				set { len = value; B[(int)0] = (byte)len; }
+				get { len = B[0]; return len; }
+				set { len = value; B[0] = len; }
 			}
 
 			 public string s()
 			{
 				// The builder is pre-filled with placeholder chars so that indexed writes below
 				// are in range; only the first B[0] chars are returned.
-				StringBuilder sb = new StringBuilder((int)B[0]);
+				StringBuilder sb = new StringBuilder(B[0]);
 				int l = B[0];
 				int i = 1;
 				while (sb.Length < l)
@@ -444,7 +444,7 @@ namespace DSpace1
 				while (Len < Max && I <= L)
 				{
 					Len = (byte)(Len + 1);
-					B[(int)Len] = s.B[I];
+					B[Len] = s.B[I];
 					I++;
 				}
 			}
@@ -457,7 +457,7 @@ namespace DSpace1
 				while (Len < Max && I <= L)
 				{
 					Len = (byte)(Len + 1);
-					B[(int)Len] = BYTE(s[I - 1]);
+					B[Len] = BYTE(s[I - 1]);
 					I++;
 				}
 			}
@@ -467,7 +467,7 @@ namespace DSpace1
 				if (Len < Max)
 				{
 					Len = (byte)(Len + 1);
-					B[(int)Len] = (BYTE(ch));
+					B[Len] = (BYTE(ch));
 				}
 			}
 
@@ -579,7 +579,7 @@ namespace DSpace1
 						// and the len cache to match.
 						for (int K = Ct; K >= posn; K--) B[K + 1] = B[K];
 						Ct++;
-						B[(int)0]++;
+						B[0]++;
 						len++;
 					}
 					J = St;
@@ -612,13 +612,13 @@ namespace DSpace1
 						if (psn > s2.Max) psn = s2.Max;
 						ct = psn - posn + 1;
 						int frm = L2;    // start from pos
-						int to = (int)(frm + ct);
+						int to = frm + ct;
 						if (to > s2.Max) to = s2.Max;
 						s2.B0 = (byte)to;  // new length
-						if (to > frm) while (frm >= posn) { s2.B[(int)to] = s2.B[(int)frm]; frm--; to--; }
+						if (to > frm) while (frm >= posn) { s2.B[to] = s2.B[frm]; frm--; to--; }
 						frm = posn;
 						to = s2.Max;
-						while ((cSrc <= ct) && (frm <= to)) { s2.B[(int)frm] = s1.B[(int)cSrc]; cSrc++; frm++; }
+						while ((cSrc <= ct) && (frm <= to)) { s2.B[frm] = s1.B[cSrc]; cSrc++; frm++; }
 					}
 				}
 				else // L2 == 0
@@ -648,13 +648,13 @@ namespace DSpace1
 						if (psn > s2.Max) psn = s2.Max;
 						ct = psn - posn + 1;
 						int frm = L2;    // start from pos
-						int to = (int)(frm + ct);
+						int to = frm + ct;
 						if (to > s2.Max) to = s2.Max;
 						s2.B0 = (byte)to;  // new length
-						if (to > frm) while (frm >= posn) { s2.B[(int)to] = s2.B[(int)frm]; frm--; to--; }
+						if (to > frm) while (frm >= posn) { s2.B[to] = s2.B[frm]; frm--; to--; }
 						frm = posn;
 						to = s2.Max;
-						while ((cSrc <= ct) && (frm <= to)) { s2.B[(int)frm] = BYTE(s1[cSrc - 1]); cSrc++; frm++; }
+						while ((cSrc <= ct) && (frm <= to)) { s2.B[frm] = BYTE(s1[cSrc - 1]); cSrc++; frm++; }
 					}
 				}
 				else // L2 == 0
@@ -869,12 +869,12 @@ namespace DSpace1
 				{    // leading pad;
 					NoChars(ref InStr, "0 0\x00ÿ");
 					if (Ln > 0)
-						InStr.Insert(Padstr, InStr, 1, (int)Ln);
+						InStr.Insert(Padstr, InStr, 1, Ln);
 				}
 				else if (scantype[0] > '1')
 				{ // trailing pad
 					NoChars(ref InStr, "2 2\x02ÿ");
-					InStr.Insert(Padstr, InStr, InStr.Len + 1, (int)Ln);
+					InStr.Insert(Padstr, InStr, InStr.Len + 1, Ln);
 				}
 			}
 

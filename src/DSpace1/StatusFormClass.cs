@@ -776,7 +776,7 @@ namespace DSpace1
 			for (byte i = 0; i <= 3; i++)
 			{
 				b = (byte)(ROR(v, (byte)(8 * i)) & 255);
-				st.Set((LanlaTia.STRING)HexChar((byte)(b / 16)) + (LanlaTia.STRING)HexChar((byte)(b % 16)) + (LanlaTia.STRING)st);
+				st.Set(HexChar((byte)(b / 16)) + HexChar((byte)(b % 16)) + st);
 			}
 			return st;
 		}
@@ -791,7 +791,7 @@ namespace DSpace1
 			LanlaTia.STRING ss = new LanlaTia.STRING();
 			LanlaTia.ST12 s = new LanlaTia.ST12();
 			int b = 1;
-			s.Add((LanlaTia.STRING)id);
+			s.Add(id);
 			// A 6-character id is used as is. One of 8 or more characters loses a leading "ID" and
 			// anything from ".DSK" on. Any other length falls back to "000000".
 			if (id.Len != 6) 
@@ -814,16 +814,16 @@ namespace DSpace1
 					s.Add("000000");
 				}
 			}
-			UInt32 t = (UInt32)Time10((LanlaTia.ST8)s);
-			ss.Set((LanlaTia.STRING)BigHex(t));
+			UInt32 t = Time10((LanlaTia.ST8)s);
+			ss.Set(BigHex(t));
 			ss.AddChar(' ');
-			ss.Add((LanlaTia.STRING)TimeString(t));
+			ss.Add(TimeString(t));
 			ss.Add(" ID");
-			ss.Add((LanlaTia.STRING)s);
+			ss.Add(s);
 			ss.Add(".DSK");
 			ss.Pad(ref ss, "2 ", 40);
 			ss.Add(" ID: ");
-			ss.Add((LanlaTia.STRING)desc);
+			ss.Add(desc);
 			ss.Pad(ref ss, "2 ", 80);
 			return ss;
 		}
@@ -860,8 +860,8 @@ namespace DSpace1
 			LoadTarr(time, ref Tarr, 0);
 			// Builds month-day-year hour:minute:second, each field two digits. The year is printed
 			// as (offset + 1980) mod 100.
-			ss.Set((LanlaTia.STRING)ss.TwoStr(Tarr[0, 4]) + "-" + (LanlaTia.STRING)ss.TwoStr(Tarr[0, 3]) + "-" + (LanlaTia.STRING)ss.TwoStr((byte)((Tarr[0, 5] + 1980) % 100)) + " " +
-												(LanlaTia.STRING)ss.TwoStr(Tarr[0, 2]) + ":" + (LanlaTia.STRING)ss.TwoStr(Tarr[0, 1]) + ":" + (LanlaTia.STRING)ss.TwoStr(Tarr[0, 0]));
+			ss.Set(ss.TwoStr(Tarr[0, 4]) + "-" + ss.TwoStr(Tarr[0, 3]) + "-" + ss.TwoStr((byte)((Tarr[0, 5] + 1980) % 100)) + " " +
+												ss.TwoStr(Tarr[0, 2]) + ":" + ss.TwoStr(Tarr[0, 1]) + ":" + ss.TwoStr(Tarr[0, 0]));
 
 			return ss;
 		}
@@ -895,7 +895,7 @@ namespace DSpace1
 			}
 			if (br)
 			{
-				yyy = (uint)PakTime(mo, d, yr, h, n, s);
+				yyy = PakTime(mo, d, yr, h, n, s);
 			}
 			return yyy;
 		}
@@ -941,7 +941,7 @@ namespace DSpace1
 			}
 			if (br)
 			{
-				yyy = (uint)PakTime(mo, d, yr, h, n, s);
+				yyy = PakTime(mo, d, yr, h, n, s);
 			}
 			return yyy;
 		}
@@ -1055,7 +1055,7 @@ namespace DSpace1
 			FileAttributes aa = FileAttributes.Normal;
 			FileStream fs = null;
 			IDpath.Slash();
-			IDpath.Add((LanlaTia.STRING)diskID);
+			IDpath.Add(diskID);
 			zz = IDpath.ToString();
 			bool br = File.Exists(zz);
 			if (br)
@@ -1158,8 +1158,8 @@ namespace DSpace1
 						diskID.Set(fi[q].Name);
 						fnd = true;
 						br = true;
-						diskID.Set(diskID.Param(1, '.', (LanlaTia.STRING)diskID));
-						descr.Set((LanlaTia.STRING)IDDescriptionfromFile(fi[q]));
+						diskID.Set(diskID.Param(1, '.', diskID));
+						descr.Set(IDDescriptionfromFile(fi[q]));
 					}
 					q++;
 				}
@@ -1212,7 +1212,7 @@ namespace DSpace1
 							{
 								ss.Set(ss.SubSTRING(45, 36));
 								ss.UnPad();
-								DSdata.Descriptions[i].Set((LanlaTia.STRING)ss);
+								DSdata.Descriptions[i].Set(ss);
 							}
 							else
 							{

@@ -605,8 +605,8 @@ namespace NineBtnCtrl
         /// </summary>
         public static Rectangle Field { get { Li.X = (int)Lf.X; Li.Y = (int)Lf.Y;
             Li.Width = (int)Lf.Width; Li.Height = (int)Lf.Height; return Li; }
-            set { Li = value; Lf.X = (float)Li.X; Lf.Y = (float)Li.Y;
-            Lf.Width = (float)Li.Width; Lf.Height = (float)Li.Height; } }
+            set { Li = value; Lf.X = Li.X; Lf.Y = Li.Y;
+            Lf.Width = Li.Width; Lf.Height = Li.Height; } }
         /// <summary>
         /// The read re-syncs fxy from fx and fy, so writes through FX and FY show up here.
         /// </summary>
