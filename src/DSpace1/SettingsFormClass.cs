@@ -134,9 +134,7 @@ namespace DSpace1
     /// </summary>
     private void SettingsForm_MouseLeave(object sender, EventArgs e)
     {
-      int k = 1;
-      int num = DSdata.MaxDrives;
-      for (int i = k; i <= num; i++)
+      for (int i = 1; i <= DSdata.MaxDrives; i++)
       {
         setDrivePanelDPicon(i, DSdata.Ticking[i]);
       }
@@ -153,9 +151,7 @@ namespace DSpace1
 
     internal void SetPanelsFromDSdata()
     {
-      int k = 1;
-      int num = DSdata.MaxDrives;
-      for (int i = k; i <= num; i++)
+      for (int i = 1; i <= DSdata.MaxDrives; i++)
       {
         bool checkThisState = DSdata.DriveEnabled[i];
         DPBasePanel.DPiChkBox[i].Checked = checkThisState;
@@ -187,21 +183,19 @@ namespace DSpace1
         // Slot 0 is blanked after the selection is set, so it never shows as a usable choice.
         DPBasePanel.DPiTimerBox[i].Items[0] = "";
       }
-      int num2 = DPControlTimerBox.SelectedIndex;
+      int index = DPControlTimerBox.SelectedIndex;
       // This applies the same fallback to the global box: index 0 is not an interval and -1 is
       // none, so entry 3 is used.
-      if (num2 <= 0)
+      if (index <= 0)
       {
-        num2 = 3;
-        DPControlTimerBox.SelectedIndex = num2;
+        index = 3;
+        DPControlTimerBox.SelectedIndex = index;
       }
     }
 
     internal void UpdateTimerBoxesAfterEdit()
     {
-      int k = 1;
-      int num = DSdata.MaxDrives;
-      for (int i = k; i <= num; i++)
+      for (int i = 1; i <= DSdata.MaxDrives; i++)
       {
         int oldOne = DPBasePanel.DPiTimerBox[i].SelectedIndex;
         DPBasePanel.DPiTimerBox[i].Items.Clear();
@@ -447,7 +441,6 @@ namespace DSpace1
       {
         GlobalTimerToggleState = !GlobalTimerToggleState;
         DSdata.TimerEnabled = GlobalTimerToggleState;
-        k = 1;
         if (GlobalTimerToggleState)
         {
           DPTimerOnOffPanel.BackgroundImage = DSpace1.TGY;
@@ -498,33 +491,30 @@ namespace DSpace1
 
     internal void DPSetIntervalPanel_MouseClick(object sender, MouseEventArgs e)
     {
-      int num = 1;
       if ((e.Button & MouseButtons.Right) == MouseButtons.Right)
       {
-        num = 1;
-        int num2 = DPControlTimerBox.SelectedIndex;
-        if (num2 == 0)
+        int index = DPControlTimerBox.SelectedIndex;
+        if (index == 0)
         {
           // The global box is on the blank edit entry, so there is no interval to apply and
           // nothing changes.
           return;
         }
         // This is converted once and reused for every drive in the loop below.
-        int num3 = DSdata.IntervalStringToTicks(num2);
-        int num4 = DSdata.MaxDrives;
-        for (int i = num; i <= num4; i++)
+        int ticks = DSdata.IntervalStringToTicks(index);
+        for (int i = 1; i <= DSdata.MaxDrives; i++)
         {
           if (DPBasePanel.DPiChkBox[i].Checked)
           {
-            DPBasePanel.DPiTimerBox[i].SelectedIndex = num2;
-            DSdata.IntervalChoice[i] = num2;
-            DSdata.RefreshTicks[i] = DSdata.IntervalStringToTicks(num2);
+            DPBasePanel.DPiTimerBox[i].SelectedIndex = index;
+            DSdata.IntervalChoice[i] = index;
+            DSdata.RefreshTicks[i] = DSdata.IntervalStringToTicks(index);
             DSdata.DriveEnabled[i] = true;
           }
           // This applies only to drives with a nonzero status that are enabled.
           if ((int)DSdata.DrvStatuses[i] > 0 && DSdata.DriveEnabled[i])
           {
-            DSdata.RefreshTicks[i] = num3;
+            DSdata.RefreshTicks[i] = ticks;
             // The tick count is placed one short of the refresh value, so the new interval takes
             // hold from the current count rather than restarting from zero.
             DSdata.TickCount[i] = DSdata.RefreshTicks[i] - 1;
@@ -542,9 +532,7 @@ namespace DSpace1
     {
       if ((e.Button & MouseButtons.Right) == MouseButtons.Right)
       {
-        int k = 1;
-        int num = DSdata.MaxDrives;
-        for (int i = k; i <= num; i++)
+        for (int i = 1; i <= DSdata.MaxDrives; i++)
         {
           if (DPBasePanel.DPiChkBox[i].Checked)
           {
@@ -565,9 +553,7 @@ namespace DSpace1
     {
       if ((e.Button & MouseButtons.Right) == MouseButtons.Right)
       {
-        int k = 1;
-        int num = DSdata.MaxDrives;
-        for (int i = k; i <= num; i++)
+        for (int i = 1; i <= DSdata.MaxDrives; i++)
         {
           if (DPBasePanel.DPiChkBox[i].Checked)
           {
@@ -591,22 +577,22 @@ namespace DSpace1
       if (e.KeyChar == '\r')
       {
         string text = DPControlTimerBox.Text;
-        int num = 0;
+        int ticks = 0;
         if (text.Length > 0)
         {
           // Empty text is skipped. Only text that converts to a positive tick count is added as a
           // new interval.
-          num = DSdata.StringToTicks(text);
+          ticks = DSdata.StringToTicks(text);
         }
-        if (num > 0)
+        if (ticks > 0)
         {
           DSdata.IntervalsString[0] = text;
-          int num2 = DSdata.IntervalsString.Length;
-          Array.Resize(ref DSdata.IntervalsString, num2 + 1);
+          int count = DSdata.IntervalsString.Length;
+          Array.Resize(ref DSdata.IntervalsString, count + 1);
           // The array is shifted up by one within itself: with 5 entries it is resized to 6 and
           // entries 0..4 are copied to 1..5, so the typed text now sits at index 1 and slot 0 is
           // freed for the "--new--" placeholder.
-          Array.ConstrainedCopy(DSdata.IntervalsString, 0, DSdata.IntervalsString, 1, num2);
+          Array.ConstrainedCopy(DSdata.IntervalsString, 0, DSdata.IntervalsString, 1, count);
           DSdata.IntervalsString[0] = "--new--";
           DPControlTimerBox.Items.Clear();
           DPControlTimerBox.Items.AddRange(DSdata.IntervalsString);
@@ -735,10 +721,10 @@ namespace DSpace1
       // The search runs over both button arrays as one range of twice MaxDrives. A result of 0
       // means no match.
       int k = 1;
-      int num = DSdata.MaxDrives * 2;
+      int buttonCount = DSdata.MaxDrives * 2;
       int result = 0;
       bool match = false;
-      while (k <= num && !match)
+      while (k <= buttonCount && !match)
       {
         if (k <= DSdata.MaxDrives)
         {
@@ -859,7 +845,6 @@ namespace DSpace1
       if (toMove)
       {
         Point pt1 = PointToScreen(pt0);  // current screen position of Settings (absolute)
-        _ = pt1.Y;
         pt1 = DPControlPanel.PointToScreen(pt0);  // offset of DPControlPanel from above
         deltaY1 = pt1.Y;
         // The form is hidden while its frame is rebuilt, so the intermediate positions are not
@@ -879,7 +864,6 @@ namespace DSpace1
         RelocBtn.Btn9Arr[9].BackColor = Color.Red;
 
         pt1 = PointToScreen(pt0);
-        _ = pt1.Y;
         pt1 = DPControlPanel.PointToScreen(pt0);
         deltaY = pt1.Y;
         // Changing the border style and title bar moves the client area on screen. Moving Top by
@@ -891,7 +875,6 @@ namespace DSpace1
       else
       {
         Point pt1 = PointToScreen(pt0);
-        _ = pt1.Y;
         pt1 = DPControlPanel.PointToScreen(pt0);
         deltaY1 = pt1.Y;
         Visible = false;
@@ -910,7 +893,6 @@ namespace DSpace1
         RelocBtn.Btn9Arr[9].FlatAppearance.MouseOverBackColor = Color.LightBlue;
         RelocBtn.Btn9Arr[9].FlatAppearance.CheckedBackColor = Color.SlateGray;
         Point pt2 = PointToScreen(pt0);
-        _ = pt2.Y;
         pt2 = DPControlPanel.PointToScreen(pt0);
         deltaY2 = pt2.Y;
         // This is the same correction as in the moving branch, taken after the title bar and

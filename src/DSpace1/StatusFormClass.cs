@@ -835,8 +835,7 @@ namespace DSpace1
 		/// </summary>
 		internal uint PakTime(int mo, int day, int yr, int hr, int min, int sec)
 		{
-			uint tw = 0;
-			tw = (uint)(((yr - 1980) << 25) + (mo << 21) + (day << 16) + (hr << 11) + (min << 5) + (sec >> 1));
+			uint tw = (uint)(((yr - 1980) << 25) + (mo << 21) + (day << 16) + (hr << 11) + (min << 5) + (sec >> 1));
 			return tw;
 		}
 
@@ -868,8 +867,7 @@ namespace DSpace1
 
 		internal UInt32 SysDTime()
 		{
-			DateTime dd = new DateTime();
-			dd = DateTime.Now;
+			DateTime dd = DateTime.Now;
 
 			bool br = true;
 			int yr = 0;
@@ -1550,8 +1548,7 @@ namespace DSpace1
 
 		private void SaveExitPanel_MouseEnter(object sender, EventArgs e)
 		{
-			Point pt = new Point();
-			pt = SaveExitPanel.PointToClient(Cursor.Position);
+			Point pt = SaveExitPanel.PointToClient(Cursor.Position);
 			SaveINIonExit = (pt.Y < 16);
 			if(SaveINIonExit){
 				SaveExitPanel.BackgroundImage = DSpace1.EXSV2;
