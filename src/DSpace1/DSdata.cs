@@ -380,16 +380,16 @@ namespace DSpace1
       string result = AppLocalPath.Substring(0, ptr) + "\\DSpace.ini";
 
       FileInfo defpath = null;
-      bool trapped = true; //false on failure
+      bool found = true; //false on failure
       try
       { defpath = new FileInfo(result); }
       catch
-      { trapped = false; }
+      { found = false; }
 
-      if (trapped)
-        trapped = defpath.Exists;
+      if (found)
+        found = defpath.Exists;
 
-      if (!trapped)
+      if (!found)
         NoINI = true;
 
       return result;
@@ -482,7 +482,7 @@ namespace DSpace1
       }
 
       // all sections are self contained
-      INIsections mnb = INIsections.DisplaySection;
+      INIsections Section = INIsections.DisplaySection;
       int ferr = INIOpenForOutput(fn);
       INIopen =
         (ferr == 0);
@@ -498,11 +498,11 @@ namespace DSpace1
       {
         /* loop that writes out sections - indices are hardcoded*/
 
-        mnb = (INIsections)k;
+        Section = (INIsections)k;
         s = SectionNames[k]; //e.g. "[Display]"
         INIoutput.WriteLine(s); //section header
 
-        if (mnb ==
+        if (Section ==
           INIsections.DisplaySection)
         {
           // These three lines are read back as "Name=bool" by the Display branch of LoadSections.
@@ -521,7 +521,7 @@ namespace DSpace1
           INIoutput.WriteLine(s);
         }
 
-        else if (mnb == INIsections.IntervalsSection)
+        else if (Section == INIsections.IntervalsSection)
         {
           /* only the intervals added beyond the defaults are written */
           i = IntervalsString.Length;
@@ -534,7 +534,7 @@ namespace DSpace1
 
         /* The Timer section holds the default interval of the control timer box
            and the interval chosen for each drive. */
-        else if (mnb == INIsections.TimerSection)
+        else if (Section == INIsections.TimerSection)
         {
           j =
             ((SettingsFormClass)SettingsFormRef).DPControlTimerBox.SelectedIndex;
@@ -557,7 +557,7 @@ namespace DSpace1
         }
 
         /* Ticking: letters of the drives that are ticking */
-        else if (mnb == INIsections.TickingSection)
+        else if (Section == INIsections.TickingSection)
         {
           j = 1;
           s = "";
@@ -566,7 +566,7 @@ namespace DSpace1
           if (s.Length > 0) INIoutput.WriteLine(s);
         }
         /* Enabled: letters of the drives that are enabled */
-        else if (mnb ==
+        else if (Section ==
           INIsections.EnabledSection)
         {
           j = 1; s = "";
@@ -574,7 +574,7 @@ namespace DSpace1
           { if (DriveEnabled[j]) s += (DriveLetters[j])[0] + " "; }
           if (s.Length > 0) INIoutput.WriteLine(s);
         }
-        else if (mnb == INIsections.DrivesSection)
+        else if (Section == INIsections.DrivesSection)
         {
           // ID grid rows from 28 onward are saved here. LoadSections restores them starting at the
           // same row.
@@ -764,9 +764,9 @@ namespace DSpace1
                   {
                     //there is a drive interval setting
 
-                    int comPosn = (GMC.BYTE(s[0]) - 'A' + 1);
+                    int drvno = (GMC.BYTE(s[0]) - 'A' + 1);
 
-                    if (comPosn > 0 && comPosn <= MaxDrives)
+                    if (drvno > 0 && drvno <= MaxDrives)
                     {
 
                       s = s.Remove(0, 2);
@@ -775,11 +775,11 @@ namespace DSpace1
 
                       if (id > 0)
                       {
-                        IntervalChoice[comPosn] = id;
-                        ((SettingsFormClass)SettingsFormRef).DPBasePanel.DPiTimerBox[comPosn].SelectedIndex = id;
+                        IntervalChoice[drvno] = id;
+                        ((SettingsFormClass)SettingsFormRef).DPBasePanel.DPiTimerBox[drvno].SelectedIndex = id;
                       }
                       else
-                        ((SettingsFormClass)SettingsFormRef).DPBasePanel.DPiTimerBox[comPosn].SelectedIndex = 3;
+                        ((SettingsFormClass)SettingsFormRef).DPBasePanel.DPiTimerBox[drvno].SelectedIndex = 3;
                     }
                   }
                 }
@@ -881,7 +881,7 @@ namespace DSpace1
             {
               // Rows restored from the file start at grid row 28, matching what SaveSections
               // writes.
-              int fiosInt = 28;
+              int row = 28;
               while ((!atEOF) && (CurSection == afterSectionLabel))
               {
                 s = INIline(ref atEOF);
@@ -889,9 +889,9 @@ namespace DSpace1
                   CurSection += 1; //goto next
                 else if (s.Length > 0)
                 {
-                  ((IDFormClass)IDformRef).SetIDrowFromString(s, fiosInt);
-                  ((IDFormClass)IDformRef).IDGridView.Rows[fiosInt].Visible = true;
-                  fiosInt += 1;
+                  ((IDFormClass)IDformRef).SetIDrowFromString(s, row);
+                  ((IDFormClass)IDformRef).IDGridView.Rows[row].Visible = true;
+                  row += 1;
                 }
                 else { CurSection += 1; }
               }
@@ -1095,7 +1095,7 @@ namespace DSpace1
               {
                 if (DriveInfos[drvno].IsReady)
                 {
-                  bool err = true;
+                  bool readOK = true;
                   try
                   {
                     DiskSpaces[drvno] = DriveInfos[drvno].TotalFreeSpace;
@@ -1105,10 +1105,10 @@ namespace DSpace1
                   catch
                   {
                     //Skip over unknown errors so not to disrupt the loops
-                    err = false;
+                    readOK = false;
                   }
 
-                  if (err)
+                  if (readOK)
                   {
                     UpdateList[drvno] = true;
                     // RemoveFromQueue shifts later entries down into slot k, so k is not advanced
@@ -1133,7 +1133,7 @@ namespace DSpace1
               else
               {
                 //NOT SUBMITTED YET!
-                bool encounteredanIOproblem = true;
+                bool noIOproblem = true;
                 SubmitCancel = false;
                 try
                 {
@@ -1141,10 +1141,10 @@ namespace DSpace1
                 }
                 catch
                 {
-                  encounteredanIOproblem = false;
+                  noIOproblem = false;
                 }
 
-                if (encounteredanIOproblem)
+                if (noIOproblem)
                 {
                   // A drive needs two passes. The first creates its DriveInfo and marks it
                   // Submitted. A later pass reads the space only if the drive reports IsReady.
@@ -1189,15 +1189,15 @@ namespace DSpace1
           if (Queued[i])
             return;
 
-          int chrPtr = 1;
+          int slot = 1;
           UPDEventArgs thEvent;
           // Slot 1 is tested first, then slots are scanned upward for the first zero. A drive
           // already Queued is never added twice.
-          bool foundSlot = RefreshQueue[chrPtr] == 0;
-          while((chrPtr < RefreshQueue.Length && !foundSlot))
+          bool foundSlot = RefreshQueue[slot] == 0;
+          while((slot < RefreshQueue.Length && !foundSlot))
           {
-            chrPtr++;
-            if (RefreshQueue[chrPtr] == 0)
+            slot++;
+            if (RefreshQueue[slot] == 0)
               foundSlot = true;
           }
 
@@ -1205,7 +1205,7 @@ namespace DSpace1
           if (foundSlot)
           {
             Queued[i] = true;
-            RefreshQueue[chrPtr] = i;  // add me
+            RefreshQueue[slot] = i;  // add me
             Submitted[i] = false;
 
             DrvStatuses[i] = DrvStatusType.DrvQueued;
@@ -1227,19 +1227,19 @@ namespace DSpace1
         {
           if (SuspendedList[i] != 0)
           {
-            bool ek = !(DriveInfos[i] == null);
+            bool ready = !(DriveInfos[i] == null);
 
             try
             {
-              if (ek)
-                ek = DriveInfos[i].IsReady;
+              if (ready)
+                ready = DriveInfos[i].IsReady;
             }
             catch
             {
-              ek = false;
+              ready = false;
             }
 
-            if (ek)
+            if (ready)
             {
               SuspendedList[i] = 0; 
               PlaceOnQueue(i);
