@@ -345,7 +345,7 @@ namespace DSpace1
             // byte is enough for the slot range and is passed straight to SetPanelState and
             // SetIndicator.
             byte i = 1;
-            byte errorcount = 0;
+            byte readycount = 0;
             for (i = 1; (i <= DSdata.MaxDrives); i++)
             {
                 errorfound = 0;
@@ -373,8 +373,7 @@ namespace DSpace1
                 if (errorfound == 0)
                 {
                     DSdata.DriveArrNumList[i] = i;
-                    // Counts ready drives despite its name.
-                    errorcount++;
+                    readycount++;
                     DSdata.ErrorList[i] = 0;
                     DSdata.SuspendedList[i] = 0;
                 }

@@ -665,8 +665,8 @@ namespace DSpace1
 		{
 			int w = StatusFormCrntRowIndx;
 			DSdata.Ticking[w] = false;
-			SettingsFormClass xxTf = (SettingsFormClass)DSdata.SettingsFormRef;
-			xxTf.DPBasePanel.DPiIconPanel[w].BackgroundImage = null;
+			SettingsFormClass settingsForm = (SettingsFormClass)DSdata.SettingsFormRef;
+			settingsForm.DPBasePanel.DPiIconPanel[w].BackgroundImage = null;
 			this.DLconMnuTimedTimerOff.Checked = true;
 			this.DLconMnuTimedTimerOn.Checked = false;
 			this.SetIndicator(w);
@@ -676,8 +676,8 @@ namespace DSpace1
 		{
 			int w = StatusFormCrntRowIndx;
 			DSdata.Ticking[w] = true;
-			SettingsFormClass xxTf = (SettingsFormClass)DSdata.SettingsFormRef;
-			xxTf.DPBasePanel.DPiIconPanel[w].BackgroundImage = DSpace1.TGY;
+			SettingsFormClass settingsForm = (SettingsFormClass)DSdata.SettingsFormRef;
+			settingsForm.DPBasePanel.DPiIconPanel[w].BackgroundImage = DSpace1.TGY;
 			this.DLconMnuTimedTimerOn.Checked = true;
 			this.DLconMnuTimedTimerOff.Checked = false;
 			this.SetIndicator(w);
@@ -876,7 +876,7 @@ namespace DSpace1
 			int h = 0;
 			int n = 0;
 			int s = 0;
-			uint yyy = 0;
+			uint packed = 0;
 			if (br)
 			{
 				yr = dd.Year;
@@ -893,9 +893,9 @@ namespace DSpace1
 			}
 			if (br)
 			{
-				yyy = PakTime(mo, d, yr, h, n, s);
+				packed = PakTime(mo, d, yr, h, n, s);
 			}
-			return yyy;
+			return packed;
 		}
 
 		/// <summary>
@@ -923,7 +923,7 @@ namespace DSpace1
 			int h = 0;
 			int n = 0;
 			int s = 0;
-			uint yyy = 0;
+			uint packed = 0;
 			if (br)
 			{
 				yr = dd.Year;
@@ -939,9 +939,9 @@ namespace DSpace1
 			}
 			if (br)
 			{
-				yyy = PakTime(mo, d, yr, h, n, s);
+				packed = PakTime(mo, d, yr, h, n, s);
 			}
-			return yyy;
+			return packed;
 		}
 
 		/// <summary>
@@ -953,21 +953,21 @@ namespace DSpace1
 		{
 			int i = 1;
 			LanlaTia.ST8 ss = new LanlaTia.ST8("000000");
-			ushort us = 0;
+			ushort digit = 0;
 			while (i < 7 & valong != 0)
 			{
-				us = (ushort)(valong / AZ09scale[i - 1]);
-				if (us > 9)
+				digit = (ushort)(valong / AZ09scale[i - 1]);
+				if (digit > 9)
 				{
-					ss[(ushort)i] = (byte)(us + 55);
+					ss[(ushort)i] = (byte)(digit + 55);
 				}
 				else
 				{
-					ss[(ushort)i] = (byte)(us + 48);
+					ss[(ushort)i] = (byte)(digit + 48);
 				}
-				if (us > 0)
+				if (digit > 0)
 				{
-					valong -= (uint)(us * AZ09scale[i - 1]);
+					valong -= (uint)(digit * AZ09scale[i - 1]);
 				}
 				i++;
 			}
@@ -1048,20 +1048,20 @@ namespace DSpace1
 		/// </summary>
 		internal int IDDescriptionToFile(LanlaTia.ST12 diskID, LanlaTia.STRING IDpath, LanlaTia.ST80 IDdata)
 		{
-			int yy = 0;
-			string zz = "";
-			FileAttributes aa = FileAttributes.Normal;
+			int err = 0;
+			string fileName = "";
+			FileAttributes attributes = FileAttributes.Normal;
 			FileStream fs = null;
 			IDpath.Slash();
 			IDpath.Add(diskID);
-			zz = IDpath.ToString();
-			bool br = File.Exists(zz);
+			fileName = IDpath.ToString();
+			bool br = File.Exists(fileName);
 			if (br)
 			{
 				try
 				{
-					aa = File.GetAttributes(zz);
-					File.SetAttributes(zz, FileAttributes.Normal);
+					attributes = File.GetAttributes(fileName);
+					File.SetAttributes(fileName, FileAttributes.Normal);
 				}
 				catch
 				{
@@ -1070,13 +1070,13 @@ namespace DSpace1
 			}
 			try
 			{
-				fs = new FileStream(zz, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Write);
+				fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Write);
 			}
 			catch
 			{
-				yy = -1;
+				err = -1;
 			}
-			if (yy == 0)
+			if (err == 0)
 			{
 				try
 				{
@@ -1094,24 +1094,24 @@ namespace DSpace1
 					fs.Close();
 				}
 				// A freshly written file always gets ReadOnly, Hidden and System set.
-				aa = (FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System);
+				attributes = (FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System);
 				// Characters 10 to 26 of the record are the time text that follows the eight hex
 				// digits and the space. When that text parses as a date, the file's write and
 				// creation times are set from it.
-				string dd = IDdata.Substring(10, 17);
-				DateTime yy1 = new DateTime();
-				bool br1 = DateTime.TryParse(dd, out yy1);
-				if (br1)
+				string timeText = IDdata.Substring(10, 17);
+				DateTime recordTime;
+				bool parsed = DateTime.TryParse(timeText, out recordTime);
+				if (parsed)
 				{
-					File.SetLastWriteTime(zz, yy1);
-					File.SetCreationTime(zz, yy1);
+					File.SetLastWriteTime(fileName, recordTime);
+					File.SetCreationTime(fileName, recordTime);
 				}
 				br = true;
 			}
 			if(br){
-				File.SetAttributes(zz, aa);
+				File.SetAttributes(fileName, attributes);
 			}
-			return yy;
+			return err;
 		}
 
 		/// <summary>
