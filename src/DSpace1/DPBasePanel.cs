@@ -66,74 +66,74 @@ namespace DSpace1
 		int i = 1;
 		// Becomes 1 if any creation throws. Every later loop tests it, so nothing after the
 		// failure is configured or added.
-		int flag0 = 0;
+		int errorfound = 0;
 		int col = 2;
 		int row = 2;
 
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DrivePanels[i] = new Panel();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 		i = 1;
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DPiDriveLabel[i] = new Label();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 		i = 1;
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DPiIconPanel[i] = new Panel();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 		i = 1;
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DPiTimerBox[i] = new ComboBox();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 		i = 1;
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DPiTimeDecBtn[i] = new Button();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 
 		i = 1;
-		while ((flag0 == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= 26))
 		{	try
 			{	DPiTimeIncBtn[i] = new Button();
 				++i;
 			}
 			catch
-			{ flag0 = 1;
+			{ errorfound = 1;
 			}		
 		}
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((flag0 == 0) && (i <= 26))	// init Drive number labels
+		while ((errorfound == 0) && (i <= 26))	// init Drive number labels
 		{
 			DPiDriveLabel[i].Location = new System.Drawing.Point(8, 11);
 			DPiDriveLabel[i].Margin = new System.Windows.Forms.Padding(0);
@@ -155,7 +155,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((flag0 == 0) && (i <= 26))	// init icon panels
+		while ((errorfound == 0) && (i <= 26))	// init icon panels
 		{
 			DPiIconPanel[i].BackgroundImageLayout = ImageLayout.Center;
 			DPiIconPanel[i].BackgroundImage = DSpace1.TGY;
@@ -179,7 +179,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((flag0 == 0) && (i <= 26))		// init timer boxes
+		while ((errorfound == 0) && (i <= 26))		// init timer boxes
 		{
 			DPiTimerBox[i].DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			DPiTimerBox[i].FormattingEnabled = true;
@@ -202,7 +202,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((flag0 == 0) && (i <= 26))		// init timer decrement buttons
+		while ((errorfound == 0) && (i <= 26))		// init timer decrement buttons
 		{
 			DPiTimeDecBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeDecBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
@@ -226,7 +226,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((flag0 == 0) && (i <= 26))		// init timer increment buttons
+		while ((errorfound == 0) && (i <= 26))		// init timer increment buttons
 		{
 			DPiTimeIncBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeIncBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
@@ -250,8 +250,8 @@ namespace DSpace1
 		row = 2;
 		// Three columns 193 px apart hold nine slots each: 1-9 at x 2, 10-18 at x 195 and 19-26 at
 		// x 388. Rows step 37 px, so slot 9 is at y 298 + 2.
-		while ((flag0 == 0) && (i <= 26))
-		{	if (flag0 == 0)
+		while ((errorfound == 0) && (i <= 26))
+		{	if (errorfound == 0)
 			{	DrivePanels[i].SuspendLayout();
 				this.Controls.Add(DrivePanels[i]);
 				DrivePanels[i].BringToFront();

@@ -475,7 +475,7 @@ namespace DSpace1
 			{
 				char[] sep = new char[1]; sep[0] = ',';
 				string[] splits = s.Split(sep);
-				bool IRango = false;
+				bool isRange = false;
 				int Count = splits.Length;
 				int I = 0;
 				int J = 0;
@@ -483,15 +483,15 @@ namespace DSpace1
 				int M = 0;
 				while (I < Count)
 				{
-					IRango = false;
+					isRange = false;
 					// A range needs the form "a,..,..,z" split as four parts: the bounds are
 					// splits[I] and splits[I+3]. This only triggers when at least three parts
 					// follow.
 					if (I < (Count - 3) && splits[I + 1] == "..")
 					{
-						IRango = true;
+						isRange = true;
 					}
-					if (IRango)
+					if (isRange)
 					{
 						K = BYTE(splits[I][0]);
 						M = BYTE(splits[I + 3][0]);
@@ -765,7 +765,7 @@ namespace DSpace1
 			{
 				if (s == null) return 0;
 				byte Result = 0;
-				int p = 0;      // player
+				int p = 0;      // position of the first-character hit
 				int n = s.Length;
 				bool b1 = false, b2 = false;
 				// Each failed match restarts the search after the last first-character hit; b2
@@ -776,7 +776,7 @@ namespace DSpace1
 					if (p > 0)
 					{
 						int i = 1;    // string
-						int j = p + 1;  // Player
+						int j = p + 1;  // text position
 						b1 = true;
 						while (i < n & b1)
 						{
@@ -814,7 +814,7 @@ namespace DSpace1
 			{
 				if (S == null) return 0;
 				byte Result = 0;
-				int p = 0; //player
+				int p = 0; // position of the first-character hit
 				int n = S.Len;
 				bool b1 = false, b2 = false;
 				while (Result == 0 & ((!b1) & (!b2)))
@@ -823,7 +823,7 @@ namespace DSpace1
 					if (p > 0)
 					{
 						int i = 2;//string
-						int j = p + 1;//player
+						int j = p + 1; // text position
 						b1 = true;
 						while (i <= n & b1)
 						{
