@@ -70,7 +70,7 @@ namespace DSpace1
 		int col = 2;
 		int row = 2;
 
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DrivePanels[i] = new Panel();
 				++i;
@@ -80,7 +80,7 @@ namespace DSpace1
 			}		
 		}
 		i = 1;
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DPiDriveLabel[i] = new Label();
 				++i;
@@ -90,7 +90,7 @@ namespace DSpace1
 			}		
 		}
 		i = 1;
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DPiIconPanel[i] = new Panel();
 				++i;
@@ -100,7 +100,7 @@ namespace DSpace1
 			}		
 		}
 		i = 1;
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DPiTimerBox[i] = new ComboBox();
 				++i;
@@ -110,7 +110,7 @@ namespace DSpace1
 			}		
 		}
 		i = 1;
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DPiTimeDecBtn[i] = new Button();
 				++i;
@@ -121,7 +121,7 @@ namespace DSpace1
 		}
 
 		i = 1;
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	try
 			{	DPiTimeIncBtn[i] = new Button();
 				++i;
@@ -133,7 +133,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((errorfound == 0) && (i <= 26))	// init Drive number labels
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))	// init Drive number labels
 		{
 			DPiDriveLabel[i].Location = new System.Drawing.Point(8, 11);
 			DPiDriveLabel[i].Margin = new System.Windows.Forms.Padding(0);
@@ -155,7 +155,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((errorfound == 0) && (i <= 26))	// init icon panels
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))	// init icon panels
 		{
 			DPiIconPanel[i].BackgroundImageLayout = ImageLayout.Center;
 			DPiIconPanel[i].BackgroundImage = DSpace1.TGY;
@@ -179,7 +179,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((errorfound == 0) && (i <= 26))		// init timer boxes
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))		// init timer boxes
 		{
 			DPiTimerBox[i].DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			DPiTimerBox[i].FormattingEnabled = true;
@@ -202,7 +202,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((errorfound == 0) && (i <= 26))		// init timer decrement buttons
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))		// init timer decrement buttons
 		{
 			DPiTimeDecBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeDecBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
@@ -226,7 +226,7 @@ namespace DSpace1
 		i = 1;
 		col = 2;
 		row = 2;
-		while ((errorfound == 0) && (i <= 26))		// init timer increment buttons
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))		// init timer increment buttons
 		{
 			DPiTimeIncBtn[i].FlatAppearance.BorderSize = 0;
 			DPiTimeIncBtn[i].FlatStyle = System.Windows.Forms.FlatStyle.Flat;
@@ -250,7 +250,7 @@ namespace DSpace1
 		row = 2;
 		// Three columns 193 px apart hold nine slots each: 1-9 at x 2, 10-18 at x 195 and 19-26 at
 		// x 388. Rows step 37 px, so slot 9 is at y 298 + 2.
-		while ((errorfound == 0) && (i <= 26))
+		while ((errorfound == 0) && (i <= DSdata.MaxDrives))
 		{	if (errorfound == 0)
 			{	DrivePanels[i].SuspendLayout();
 				this.Controls.Add(DrivePanels[i]);

@@ -337,7 +337,7 @@ namespace DSpace1
 
     public static void DiskEvQuery()
     {
-      WqlEventQuery query = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2");
+      WqlEventQuery query = new WqlEventQuery(WqlQueryString);
       DriveWatcher.EventArrived += new EventArrivedEventHandler(DriveWatcher_EventArrived);
       DriveWatcher.Query = query;
       DriveWatcher.Start();
@@ -377,7 +377,7 @@ namespace DSpace1
       int ptr = AppLocalPath.LastIndexOf(Path.DirectorySeparatorChar);
       // The INI file is expected beside the executable. If it is missing or the path is bad, NoINI
       // is set while the path is still returned.
-      string result = AppLocalPath.Substring(0, ptr) + "\\DSpace.ini";
+      string result = AppLocalPath.Substring(0, ptr) + "\\" + AppINIpath;
 
       FileInfo defpath = null;
       bool found = true; //false on failure
@@ -478,7 +478,7 @@ namespace DSpace1
         // a cancelled dialog saves to the initial directory
         else
           fn =
-            sfdlg.InitialDirectory + "\\DSpace.ini";
+            sfdlg.InitialDirectory + "\\" + AppINIpath;
       }
 
       // all sections are self contained
@@ -578,7 +578,7 @@ namespace DSpace1
         {
           // ID grid rows from 28 onward are saved here. LoadSections restores them starting at the
           // same row.
-          j = 28;
+          j = IDFormClass.firstKnownRow;
           i = ((IDFormClass)IDformRef).IDGridView.RowCount;
           for (; j < i; j++)
           {
@@ -881,7 +881,7 @@ namespace DSpace1
             {
               // Rows restored from the file start at grid row 28, matching what SaveSections
               // writes.
-              int row = 28;
+              int row = IDFormClass.firstKnownRow;
               while ((!atEOF) && (CurSection == afterSectionLabel))
               {
                 s = INIline(ref atEOF);
@@ -1483,8 +1483,8 @@ namespace DSpace1
 
       Rectangle screenRect = Screen.PrimaryScreen.WorkingArea;
       int maxX = screenRect.Right;
-      // The bottom limit keeps 40 pixels clear of the working area's bottom edge.
-      int maxY = Screen.PrimaryScreen.WorkingArea.Bottom - 40;
+      // The bottom limit keeps taskbarMargin pixels clear of the working area's bottom edge.
+      int maxY = Screen.PrimaryScreen.WorkingArea.Bottom - taskbarMargin;
 
       if (pXY.X > maxX)
         pXY.X = maxX;

@@ -13,7 +13,7 @@ namespace DSpace1
     internal DataGridView IDGridView;
 
     // first row of the known disks, as SaveSections and LoadSections use it
-    private const int firstKnownRow = 28;
+    internal const int firstKnownRow = 28;
     private const char sep = '|';
 
     internal IDFormClass(bool showForm)

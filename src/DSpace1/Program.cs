@@ -198,7 +198,7 @@ namespace DSpace1
         {
             int i = 0;
             int errorfound = 0;
-            for (i = 0; ((i <= 26) & (errorfound == 0)); i++)
+            for (i = 0; ((i <= DSdata.MaxDrives) & (errorfound == 0)); i++)
             {
                 try
                 {
@@ -515,7 +515,7 @@ namespace DSpace1
             if (this.popupIsUp)
             {
                 int i = 1;
-                for (i = 1; i <= 26; i++)
+                for (i = 1; i <= DSdata.MaxDrives; i++)
                 {
                 }
                 StatusForm.Invalidate();
@@ -689,7 +689,7 @@ namespace DSpace1
         {
             int ind = 1;
             bool found = false;
-            while ((!found) & (ind <= 26))
+            while ((!found) & (ind <= DSdata.MaxDrives))
             {
                 found = DrvN.Pos(DSdata.DriveLetters[ind]) == 1;
                 if (!found) ind++;
@@ -758,8 +758,8 @@ namespace DSpace1
         #endregion
         #region SetPopupLocation()
         /// <summary>
-        /// Treats pXY as the form's bottom-right corner, clamped to the working area with 40 pixels
-        /// kept clear at the bottom.
+        /// Treats pXY as the form's bottom-right corner, clamped to the working area with
+        /// DSdata.taskbarMargin pixels kept clear at the bottom.
         /// </summary>
         internal void SetPopupLocation(Point pXY)
         {
@@ -769,7 +769,7 @@ namespace DSpace1
             int Y;
             System.Drawing.Rectangle wa = Screen.PrimaryScreen.WorkingArea;
             px = wa.Right;
-            py = Screen.PrimaryScreen.WorkingArea.Bottom - 40;
+            py = Screen.PrimaryScreen.WorkingArea.Bottom - DSdata.taskbarMargin;
             if (pXY.X > px) pXY.X = px;
             if (pXY.Y > py) pXY.Y = py;
             X = pXY.X - StatusForm.Width;

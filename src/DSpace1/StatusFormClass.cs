@@ -1274,25 +1274,25 @@ namespace DSpace1
 				switch (x)
 				{
 					case DSdata.DrvStatusType.DrvDisabled:
-						j = 0;
+						j = (int)DSdata.DIB.DGY;
 						break;
 					case DSdata.DrvStatusType.DrvInactive:
-						j = 1;
+						j = (int)DSdata.DIB.EGY;
 						break;
 					case DSdata.DrvStatusType.DrvNotTimed:
-						j = 2;
+						j = (int)DSdata.DIB.EBK;
 						break;
 					case DSdata.DrvStatusType.DrvOnErrorList:
-						j = 6;
+						j = (int)DSdata.DIB.ERD;
 						break;
 					case DSdata.DrvStatusType.DrvQueued:
-						j = 5;
+						j = (int)DSdata.DIB.EYL;
 						break;
 					case DSdata.DrvStatusType.DrvSuspended:
-						j = 3;
+						j = (int)DSdata.DIB.EBL;
 						break;
 					case DSdata.DrvStatusType.DrvUpdated:
-						j = 4;
+						j = (int)DSdata.DIB.EGR;
 						break;
 				}
 				if (DSdata.Ticking[i])
