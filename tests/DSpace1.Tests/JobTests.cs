@@ -8,7 +8,7 @@ using Xunit;
 namespace DSpace1.Tests
 {
   /// <summary>
-  /// One test a job of ../shared/JOBS.md, through NotificationIcon as Main starts it.
+  /// One test for each thing the program does, through NotificationIcon as Main starts it.
   /// </summary>
   public class JobTests
   {
