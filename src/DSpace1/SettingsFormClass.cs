@@ -823,8 +823,7 @@ namespace DSpace1
       RelocBtn.BtnDown = false;
       int btnNo = RelocBtn.ClickButton;
       // The current position is taken first, and EdgeForm then moves the form from there.
-      DSdata.FormRtPos formRtPos = DSdata.FormPos(this); // init with curr location
-      RtPos = formRtPos;
+      RtPos = DSdata.FormPos(this); // init with curr location
 
       DSdata.EdgeForm(btnNo, this, ref RtPos);  // move windows with box until hit edge
     }

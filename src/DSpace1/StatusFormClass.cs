@@ -763,7 +763,7 @@ namespace DSpace1
 			byte b;
 			for (byte i = 0; i <= 3; i++)
 			{
-				b = (byte)(ROR((UInt32)v, (byte)(8 * i)) & 255);
+				b = (byte)(ROR((UInt32)v, 8 * i) & 255);
 				ss = HexDigit((byte)(b / 16)) + HexDigit((byte)(b % 16)) + ss;
 			}
 			return ss;
@@ -775,7 +775,7 @@ namespace DSpace1
 			byte b;
 			for (byte i = 0; i <= 3; i++)
 			{
-				b = (byte)(ROR(v, (byte)(8 * i)) & 255);
+				b = (byte)(ROR(v, 8 * i) & 255);
 				st.Set(HexChar((byte)(b / 16)) + HexChar((byte)(b % 16)) + st);
 			}
 			return st;
@@ -996,7 +996,7 @@ namespace DSpace1
 				{
 					i -= 55;
 				}
-				x = (uint)(i * AZ09scale[k - 1]) + x;
+				x = i * AZ09scale[k - 1] + x;
 				k--;
 			}
 			return x;
